@@ -1,0 +1,7 @@
+namespace FunGame
+{
+    /// <summary>
+    /// Scene time is local to the current scene; Global time is game-wide.
+    /// </summary>
+    public enum TimeType { Scene, Global }
+}
