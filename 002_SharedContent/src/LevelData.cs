@@ -44,5 +44,19 @@ namespace SharedContent
         public List<ScriptedCommunication> ScriptedCommunications { get; set; }
         public int SpawnValuePerSecond { get; set; }
         public int RandomSpawnStartTime { get; set; }
+        public Vector2 CameraStartPos { get; set; }
+        public List<StaticEntity> StaticEntities { get; set; }
+        public List<int> EnemyStartIndexes { get; set; }
+        public List<int> SupplyStartIndexes { get; set; }
+        public int SupplyEndIndex { get; set; }
+        public int AbaddonMoveIndex { get; set; }
+        public bool AbaddonWarpIn { get; set; }
+        public Vector2 AbaddonSpawnPos { get; set; }
+        public AbaddonMovement AbaddonMoveType { get; set; }
+        public bool RandomGateSpawns { get; set; }
+        public bool RandomNonGateSpawns { get; set; }
+        public int RandomGateSpawnStartTime { get; set; }
+        public int RandomNonGateSpawnStartTime { get; set; }
+        public int SpawnValueSecondsPerIncrease { get; set; }
     }
 }

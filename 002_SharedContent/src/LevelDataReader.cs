@@ -29,7 +29,21 @@ namespace SharedContent
                 ScriptedSpawns = input.ReadObject<List<ScriptedSpawn>>(),
                 ScriptedCommunications = input.ReadObject<List<ScriptedCommunication>>(),
                 SpawnValuePerSecond = input.ReadInt32(),
-                RandomSpawnStartTime = input.ReadInt32()
+                RandomSpawnStartTime = input.ReadInt32(),
+                CameraStartPos = input.ReadVector2(),
+                StaticEntities = input.ReadObject<List<StaticEntity>>(),
+                EnemyStartIndexes = input.ReadObject<List<int>>(),
+                SupplyStartIndexes = input.ReadObject<List<int>>(),
+                SupplyEndIndex = input.ReadInt32(),
+                AbaddonMoveIndex = input.ReadInt32(),
+                AbaddonWarpIn = input.ReadBoolean(),
+                AbaddonSpawnPos = input.ReadVector2(),
+                AbaddonMoveType = (AbaddonMovement)input.ReadInt32(),
+                RandomGateSpawns = input.ReadBoolean(),
+                RandomNonGateSpawns = input.ReadBoolean(),
+                RandomGateSpawnStartTime = input.ReadInt32(),
+                RandomNonGateSpawnStartTime = input.ReadInt32(),
+                SpawnValueSecondsPerIncrease = input.ReadInt32()
             };
         }
     }
