@@ -692,7 +692,7 @@ namespace FunGame
                     {
                         controllerButton = AbaddonContent.X;
                     }
-                    else if (no.ContType == ControllerInfoType.Dock)
+                    else if (no.ContType == ControllerInfoType.Docking)
                     {
                         controllerButton = AbaddonContent.B;
                     }
@@ -971,7 +971,7 @@ namespace FunGame
                 foreach (Ship s in scene.EnemyShips)
                 {
                     // Fighters and gunboats get no overhead bars.
-                    if (s.Attributes.SizeType != ShipSizeType.Fighter && !s.Attributes.Name.Contains("Gunboat"))
+                    if (s.Attributes.SizeType != ShipSizeType.Small && !s.Attributes.Name.Contains("Gunboat"))
                     {
                         // Source rectangles start at Width - length, so each bar empties from the
                         // left. For example, a 100 px bar at 40% draws x = 60 to 100.
@@ -982,7 +982,7 @@ namespace FunGame
                         float barSpacing = 1;
 
                         // When zoomed out, ships smaller than a frigate get smaller, tighter bars.
-                        if (Scene.camera.zoom < 0.07 && s.Attributes.SizeType != ShipSizeType.Frigate && s.Attributes.SizeType != ShipSizeType.Cruiser && s.Attributes.SizeType != ShipSizeType.Capital)
+                        if (Scene.camera.zoom < 0.07 && s.Attributes.SizeType != ShipSizeType.Medium && s.Attributes.SizeType != ShipSizeType.Large && s.Attributes.SizeType != ShipSizeType.ExtraLarge)
                         {
                             barScale = 0.33f;
                             barSpacing = 0.66f;
@@ -1008,7 +1008,7 @@ namespace FunGame
                             float barScale = 0.5f;
                             float barSpacing = 1;
 
-                            if (Scene.camera.zoom < 0.07 && s.Attributes.SizeType != ShipSizeType.Frigate && s.Attributes.SizeType != ShipSizeType.Cruiser && s.Attributes.SizeType != ShipSizeType.Capital)
+                            if (Scene.camera.zoom < 0.07 && s.Attributes.SizeType != ShipSizeType.Medium && s.Attributes.SizeType != ShipSizeType.Large && s.Attributes.SizeType != ShipSizeType.ExtraLarge)
                             {
                                 barScale = 0.33f;
                                 barSpacing = 0.66f;
@@ -1464,11 +1464,11 @@ namespace FunGame
             // Size boost of up to 15%. For example, 0.25 s left of 0.5 gives 1.075 times the size.
             float scaleGreenBuff = (float)currentGreenTime / (float)greenCollectTime * 0.15f;
             float scaleRedBuff = (float)currentSpentTime / (float)greenSpentTime;
-            Color greenSpentColor = Color.Lerp(new Color(0, 255, 0, hudColor.A), new Color(255, 0, 0, hudColor.A), scaleRedBuff);
-            Color greenTimerColor = Color.Lerp(new Color(173, 216, 230, hudColor.A), new Color(173, 216, 230, hudColor.A), scaleGreenBuff / 0.15f);
+            Color greenSpentColor = Color.Lerp(new Color(0, 255, 0, (int)hudColor.A), new Color(255, 0, 0, (int)hudColor.A), scaleRedBuff);
+            Color greenTimerColor = Color.Lerp(new Color(173, 216, 230, (int)hudColor.A), new Color(173, 216, 230, (int)hudColor.A), scaleGreenBuff / 0.15f);
             if (currentSpentTime > 0)
             {
-                greenTimerColor = Color.Lerp(new Color(255, 255, 255, hudColor.A), new Color(255, 0, 0, hudColor.A), scaleRedBuff);
+                greenTimerColor = Color.Lerp(new Color(255, 255, 255, (int)hudColor.A), new Color(255, 0, 0, (int)hudColor.A), scaleRedBuff);
                 scaleGreenBuff = (float)currentSpentTime / (float)greenSpentTime * 0.15f;
             }
 

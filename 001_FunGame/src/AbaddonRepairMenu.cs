@@ -41,6 +41,127 @@ namespace FunGame
         int paymentPerFrame;
         int netCost;
         int CurrentGuardianTime;
+
+        public AbaddonRepairMenu(int index, GameScreen screen, Scene gameScene)
+            : base(index, screen, "Abaddon")
+        {
+            this.gameScene = gameScene;
+            buyBorder = new TabMenuPicture(new Vector2(560f, 412f), 0, screen);
+            buyBorder.Position = ScreenManager.centerOfScreen - new Vector2(0.0f, 260f);
+            buyPicture = new TabMenuPicture(new Vector2(100f, 100f), 0, screen);
+            buyPicture.Position = buyBorder.Position + new Vector2(26f, 20f);
+            descriptionPosition = buyBorder.Position + new Vector2(142f, 42f);
+            specPosition = buyBorder.Position + new Vector2(119f, 166f);
+            xPicture = new TabMenuPicture(new Vector2(32, 32), 0, screen);
+            navPicture = new TabMenuPicture(new Vector2(32, 32), 0, screen);
+            navLabel = new TabMenuLabel(Color.Black, "Select turret", 0, screen);
+            posOffset = new Vector2(200, 260);
+        }
+
+        /// <summary>
+        /// The Abaddon picture, with a box on each turret showing that turret's upgrade level.
+        /// </summary>
+        public override void LoadContent()
+        {
+            Microsoft.Xna.Framework.Content.ContentManager content = screen.ScreenManager.Game.Content;
+            abaddonAttributes = content.Load<ShipAttributes>("PlayerCarrier");
+            abaddonTexture = content.Load<Texture2D>(abaddonAttributes.FileName);
+            boxTexture = content.Load<Texture2D>("Images/inventoryBox");
+            selectedBoxTexture = content.Load<Texture2D>("Images/inventoryBoxSelected");
+            moneyOrbTexture = content.Load<Texture2D>("images/orb");
+            guardianHelp = content.Load<Texture2D>("images/blankWeapon");
+            foreach (string file in GameData.AbaddonTurretFileStrings)
+            {
+                WeaponAttributes attributes = content.Load<WeaponAttributes>(file);
+                turretAttributes.Add(attributes);
+                turretTextures.Add(content.Load<Texture2D>(attributes.FileName));
+            }
+            turretPositions = abaddonAttributes.TurretOffsets.Select(offset => offset * shipScale).ToList();
+            buyBorder.Texture = AbaddonContent.BuyMenuBorder;
+            xPicture.Texture = AbaddonContent.X;
+            navPicture.Texture = AbaddonContent.LeftThumbStick;
+        }
+
+        public override void MenuUp(bool playSound)
+        {
+            MenuLeft(playSound);
+        }
+
+        public override void MenuDown(bool playSound)
+        {
+            MenuRight(playSound);
+        }
+
+        public override void MenuLeft(bool playSound)
+        {
+            base.MenuLeft(playSound);
+            currentSelection = (currentSelection + turretPositions.Count - 1) % turretPositions.Count;
+        }
+
+        public override void MenuRight(bool playSound)
+        {
+            base.MenuRight(playSound);
+            currentSelection = (currentSelection + 1) % turretPositions.Count;
+        }
+
+        /// <summary>
+        /// Specs of the selected turret's next level against its current one.
+        /// </summary>
+        public override void UpdateCurrentItemInfo()
+        {
+            ClearSpecs();
+            int level = screen.ScreenManager.LocalGameData.AbaddonTurretInfo[currentSelection].RepairLevel;
+            if (level < gameScene.LocalGameData.MaxTurretLevel())
+                turretAttributes[level + 1].GetWeaponSpecifications(specNames, floatSpecValues, intSpecValues, specDiffs, specUnits, turretAttributes[level]);
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            SpriteBatch spriteBatch = screen.ScreenManager.SpriteBatch;
+            SpriteFont font = screen.ScreenManager.SmallFont;
+            Vector2 shipCenter = position + posOffset;
+            UpdateCurrentItemInfo();
+            alpha = 0.6f + 0.4f * (float)System.Math.Sin(gameTime.TotalGameTime.TotalSeconds * 6);
+            spriteBatch.Draw(abaddonTexture, shipCenter, null, Color.White, 0, new Vector2(abaddonTexture.Width, abaddonTexture.Height) / 2, shipScale, SpriteEffects.None, 0.5f);
+            for (int i = 0; i < turretPositions.Count; i++)
+            {
+                int turretLevel = screen.ScreenManager.LocalGameData.AbaddonTurretInfo[i].RepairLevel;
+                Texture2D box = i == currentSelection ? selectedBoxTexture : boxTexture;
+                Color boxColor = i == currentSelection ? Color.White * alpha : Color.White;
+                spriteBatch.Draw(box, shipCenter + turretPositions[i], null, boxColor, 0, new Vector2(box.Width, box.Height) / 2, boxScale, SpriteEffects.None, 1);
+                spriteBatch.DrawString(font, turretLevel.ToString(), shipCenter + turretPositions[i] - font.MeasureString(turretLevel.ToString()) / 2, Color.White);
+            }
+
+            int level = screen.ScreenManager.LocalGameData.AbaddonTurretInfo[currentSelection].RepairLevel;
+            bool maxed = level >= gameScene.LocalGameData.MaxTurretLevel();
+            buyPicture.Texture = turretTextures[maxed ? level : level + 1];
+            buyPicture.Draw(gameTime);
+            buyBorder.Draw(gameTime);
+            string description = "Turret " + (currentSelection + 1) + ": " + turretAttributes[level].Name + (maxed ? "\nFully upgraded." : "\nUpgrade to " + turretAttributes[level + 1].Name + " for " + GameData.AbaddonTurretPrices[level] + ".");
+            spriteBatch.DrawString(font, description, descriptionPosition, Color.White);
+            for (int i = 0; i < specNames.Count; i++)
+            {
+                string spec = specNames[i] + string.Format("{0:0.##}", floatSpecValues[i]) + specUnits[i] + (specDiffs[i] != 0 ? "(" + specDiffs[i] + "%)" : "");
+                spriteBatch.DrawString(font, spec, specPosition + new Vector2(0, i * font.LineSpacing), specDiffs[i] < 0 ? Color.Red : specDiffs[i] > 0 ? Color.Lime : Color.White);
+            }
+
+            // Hull repair, priced by the player's repair count.
+            xPicture.Position = buyBorder.Position + new Vector2(26, 430);
+            xPicture.Draw(gameTime);
+            spriteBatch.DrawString(font, "Repair hull (" + gameScene.Player.SurvivalRepairCost + ")", xPicture.Position + new Vector2(40, 4), gameScene.Player.IsRepairable ? Color.White : Color.Gray);
+            navPicture.Position = position + new Vector2(0, posOffset.Y * 2);
+            navPicture.Draw(gameTime);
+            navLabel.Position = navPicture.Position + new Vector2(40, 16);
+            navLabel.Draw(gameTime);
+
+            // The cash counts down over the purchase effect as in the shop lists.
+            float displayedCash = timeSincePurchase < PurchaseEffectTime ? screen.ScreenManager.LocalPlayerData.CurrentCash + netCost - paymentPerFrame * timeSincePurchase / 17 : screen.ScreenManager.LocalPlayerData.CurrentCash;
+            spriteBatch.Draw(moneyOrbTexture, new Rectangle((int)(ScreenManager.centerOfScreen.X - 378), (int)(ScreenManager.centerOfScreen.Y - 245), 24, 24), Color.Lime);
+            spriteBatch.DrawString(font, ((int)displayedCash).ToString(), ScreenManager.centerOfScreen - new Vector2(352, 245), timeSincePurchase < PurchaseEffectTime ? Color.Red : Color.White);
+            if (CurrentGuardianTime > 0)
+                spriteBatch.Draw(guardianHelp, ScreenManager.centerOfScreen, null, Color.White, 0f, new Vector2(476, 87), .66f, SpriteEffects.None, 1);
+            base.Draw(gameTime);
+        }
         
         public override void Update(GameTime gameTime)
         {

@@ -47,7 +47,7 @@ namespace FunGame
             endGameInitiated = true;
             // The target is (-46000, 27000) rotated by pi/6 (30 degrees), then shifted by (2000,
             // -9000). Update counts bomb time only after the camera reports arrival.
-            Scene.camera.SetView(new Vector2(-46000, 27000f).Rotate(MathHelper.Pi / 6f) + new Vector2(2000, -9000), .2f, 8, 75);
+            Scene.camera.SetView(Extensions.Rotate(new Vector2(-46000, 27000f), MathHelper.Pi / 6f) + new Vector2(2000, -9000), .2f, 8, 75);
         }
 
         public void LoadContent(ContentManager cm, Scene scene)

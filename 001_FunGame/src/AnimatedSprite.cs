@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
+using SharedContent;
 
 namespace FunGame
 {
@@ -51,6 +53,7 @@ namespace FunGame
         private float maxScale = 1.5f;          // The maximum size this shockwave will scale to
         private int ownerNetId = -1;            // The ID of the entity that owns this shockwave effect
         private float alpha;                    // The transparency of this effect
+        private List<Ship> shipsHit = new List<Ship>();  // Ships this shockwave has already damaged
         #endregion
 
         public AnimatedSprite()
@@ -67,7 +70,7 @@ namespace FunGame
             animType = AnimatedSpriteType.Shockwave;
             firstUpdate = true;
             ownerType = _ownerType;
-            position = pos;
+            K.position = pos;
             collisionRadius = radius;
             scene = _scene;
             if (spriteType == true)
@@ -105,6 +108,7 @@ namespace FunGame
             this.hasEmpEffect = hasEmpEffect;
             this.netType = netType;
             this.ownerNetId = ownerNetId;
+            shipsHit.Clear();
 
             currentFrame = 0;
             damage = _damage;
@@ -135,9 +139,9 @@ namespace FunGame
             spriteWidth = 64;
             spriteHeight = 64;
 
-            position = pos;
+            K.position = pos;
             // Random rotation of roughly 0 to pi, so repeated explosions don't look identical.
-            orientation = RandomMath.RandomBetween(0f, 3.14f);
+            K.orientation = RandomMath.RandomBetween(0f, 3.14f);
             layerDepth = 0.999f;
             color = _color;
             alpha = 255;
@@ -146,6 +150,91 @@ namespace FunGame
             // Scales the 64-pixel frame to the radius, e.g. a radius of 128 gives scale 2.
             scale = radius/64;
             glowAmount = 0f;
+        }
+
+        // Initialize as a short flash at the muzzle of the firing weapon
+        public void InitializeMuzzleFlash(Vector2 pos, float _scale, Weapon weapon, Color _color, Scene _scene)
+        {
+            InitializeFlash(pos, _scale, weapon, _color, _scene);
+            animType = AnimatedSpriteType.MuzzleFlash;
+        }
+
+        // Initialize as the glow at the base of a beam; it lasts until the weapon sets Removable
+        public void InitializeBeamFlash(Vector2 pos, float _scale, Weapon weapon, Color _color, Scene _scene)
+        {
+            InitializeFlash(pos, _scale, weapon, _color, _scene);
+            animType = AnimatedSpriteType.BeamFlash;
+        }
+
+        private void InitializeFlash(Vector2 pos, float _scale, Weapon weapon, Color _color, Scene _scene)
+        {
+            Initialize();
+            firstUpdate = true;
+            scene = _scene;
+            parentWeapon = weapon;
+            LoadContent("Images/lensFlare");
+            K.position = pos;
+            K.orientation = weapon.K.orientation;
+            interval = 20f;
+            frameCount = 4;
+            currentFrame = 0;
+            timer = 0;
+            color = _color;
+            alpha = 255;
+            scale = _scale;
+            maxScale = _scale;
+            layerDepth = 0.999f;
+            glowAmount = 1f;
+            sourceRect = new Rectangle(0, 0, sprite.Width, sprite.Height);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            if (animType == AnimatedSpriteType.MuzzleFlash || animType == AnimatedSpriteType.BeamFlash)
+                K.position = parentWeapon.K.position;
+            while (timer >= interval && !removalFlag)
+            {
+                timer -= interval;
+                currentFrame++;
+                if (animType == AnimatedSpriteType.Shockwave)
+                {
+                    // The ring grows one step per frame and fades as it nears its largest size.
+                    scale = Math.Min(scale + scaleIncrement, maxScale);
+                    color.A = (byte)(alpha * (1 - scale / maxScale));
+                    removalFlag = scale >= maxScale;
+                }
+                else if (animType == AnimatedSpriteType.BeamFlash)
+                    scale = maxScale * (0.8f + 0.2f * (currentFrame % frameCount) / frameCount);
+                else if (currentFrame >= frameCount)
+                    removalFlag = true;
+                else if (animType == AnimatedSpriteType.Explosion)
+                {
+                    // The frames run left to right, then down the sheet.
+                    int columns = Math.Max(1, sprite.Width / spriteWidth);
+                    sourceRect.X = currentFrame % columns * spriteWidth;
+                    sourceRect.Y = currentFrame / columns * spriteHeight;
+                }
+                else
+                    color.A = (byte)(alpha * (frameCount - currentFrame) / frameCount);
+            }
+            if (animType == AnimatedSpriteType.Shockwave && damage > 0)
+                DamageReachedShips();
+        }
+
+        // Each ship of the other side is damaged once, when the growing ring first reaches it.
+        private void DamageReachedShips()
+        {
+            float radius = collisionRadius * scale / maxScale;
+            foreach (Ship ship in ownerType == EntityType.PLAYER_TYPE ? scene.EnemyShips : scene.FriendlyShips)
+            {
+                if (!ship.Removable && !ship.IsWarping && !shipsHit.Contains(ship) &&
+                    Vector2.Distance(ship.K.position, K.position) < radius + ship.Attributes.CollisionRadius)
+                {
+                    shipsHit.Add(ship);
+                    ship.ProcessCollision(damage, DamageType.Normal, ProjectileType.ShockWave, netType, ownerNetId, hasEmpEffect, false);
+                }
+            }
         }
 
         #region Draw Logic
@@ -158,9 +247,9 @@ namespace FunGame
                 // is 808.
                 float distCutOff = (680f + (((float)sprite.Width * scale) * Scene.camera.zoom * 0.5F)) / Scene.camera.zoom;
                 // Compared squared to avoid a square root per sprite.
-                if (Vector2.DistanceSquared(position, camPos) < distCutOff * distCutOff)
+                if (Vector2.DistanceSquared(K.position, camPos) < distCutOff * distCutOff)
                 {
-                    spriteBatch.Draw(sprite, position - camPos, sourceRect, color, orientation, origin, scale, SpriteEffects.None, layerDepth);
+                    spriteBatch.Draw(sprite, K.position - camPos, sourceRect, color, K.orientation, origin, scale, SpriteEffects.None, layerDepth);
                 }
             }
         }
@@ -173,9 +262,9 @@ namespace FunGame
             if (sprite != null && glowAmount > 0f)
             {
                 float distCutOff = (680f + (((float)sprite.Width * scale) * Scene.camera.zoom * 0.5F)) / Scene.camera.zoom;
-                if (Vector2.DistanceSquared(position, camPos) < distCutOff * distCutOff)
+                if (Vector2.DistanceSquared(K.position, camPos) < distCutOff * distCutOff)
                 {
-                    spriteBatch.Draw(sprite, position - camPos, sourceRect, glowColor, orientation, origin, scale, SpriteEffects.None, layerDepth);
+                    spriteBatch.Draw(sprite, K.position - camPos, sourceRect, glowColor, K.orientation, origin, scale, SpriteEffects.None, layerDepth);
                 }
             }
         }

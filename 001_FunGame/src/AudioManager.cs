@@ -101,7 +101,7 @@ namespace FunGame
             explosionEffect = _content.Load<SoundEffect>(@"Sound Effects/ExplosionCrack");
             beamEffect = _content.Load<SoundEffect>(@"Sound Effects/Beam");
             // Lets UpdateStateChange forget the song once MediaPlayer reports Stopped.
-            MediaPlayer.MediaStateChanged += new EventHandler(UpdateStateChange);
+            MediaPlayer.MediaStateChanged += UpdateStateChange;
 
             for (int i = 0; i < MaxLaserSounds; i++)
             {
@@ -477,9 +477,9 @@ namespace FunGame
 
         public void PlaySound(string soundName, float baseVolume, float pitch, Camera camera, Vector2 soundPos)
         {
-            float dist = Vector2.Distance(camera._transform.position, soundPos);
+            float dist = Vector2.Distance(camera.K.position, soundPos);
 
-            float xPos = soundPos.X - camera._transform.position.X;
+            float xPos = soundPos.X - camera.K.position.X;
             // Horizontal offset over 3500, clamped to [-1, 1]. A sound 1750 units to the right
             // gets pan 0.5, and anything 3500 or more to the right gets 1.0.
             float pan = xPos / (3500);
@@ -498,9 +498,9 @@ namespace FunGame
         /// </summary>
         public int PlaySoundLooped(string soundName, float baseVolume, float pitch, Camera camera, Vector2 soundPos)
         {
-            float dist = Vector2.Distance(camera._transform.position, soundPos);
+            float dist = Vector2.Distance(camera.K.position, soundPos);
 
-            float xPos = soundPos.X - camera._transform.position.X;
+            float xPos = soundPos.X - camera.K.position.X;
             float pan = xPos / (3500);
             pan = MathHelper.Clamp(pan, -1.0f, 1.0f);
             if (dist <= MaxSoundDistance)
@@ -561,9 +561,9 @@ namespace FunGame
             {
                 if (_playingSounds[index].State == SoundState.Playing)
                 {
-                    float dist = Vector2.Distance(camera._transform.position, soundPos);
+                    float dist = Vector2.Distance(camera.K.position, soundPos);
 
-                    float xPos = soundPos.X - camera._transform.position.X;
+                    float xPos = soundPos.X - camera.K.position.X;
                     float pan = xPos / (3500);
                     pan = MathHelper.Clamp(pan, -1.0f, 1.0f);
                     if (dist <= MaxSoundDistance)

@@ -7,10 +7,9 @@ namespace FunGame
     {
         string name;
         /// <summary>
-        /// Every subclass calls through enemyActions, so it must be assigned before ExecuteBehavior
-        /// runs.
+        /// Every subclass calls through enemyActions.
         /// </summary>
-        protected EnemyActions enemyActions;
+        protected EnemyActions enemyActions = new EnemyActions();
 
         public virtual void ExecuteBehavior(Enemy enemy)
         {

@@ -33,7 +33,7 @@ namespace FunGame
                     hasControl = false;
                 }
 
-                if (currentViewType == CameraViewEnum.CAMERAVIEW_STATIC)
+                if (currentViewType == CameraViewEnum.Position)
                 {
                     // Only static views re-aim the camera each update, always at speed 400.
                     camera.SetTargetPosition(position, 400f);

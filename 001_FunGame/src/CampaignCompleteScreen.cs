@@ -152,9 +152,9 @@ namespace FunGame
                 // screen exits, so there is never a frame with no screen behind.
                 if (displayIndex > 4)
                 {
-                    ScreenManager.AddScreen(new BackgroundScreen());
+                    ScreenManager.AddScreen(new BackgroundScreen(), null);
                     MainMenuScreen mms = new MainMenuScreen();
-                    ScreenManager.AddScreen(mms);
+                    ScreenManager.AddScreen(mms, null);
                     ExitScreen();
                 }
 

@@ -18,11 +18,11 @@ namespace FunGame
 
         }
 
-        public override void Update(int elapsedTime)
+        public override void Update(GameTime gameTime)
         {
-            base.Update(elapsedTime); //allows x and y volcity to be changed
+            base.Update(gameTime); //allows x and y volcity to be changed
 
-            lifeTime += elapsedTime;
+            lifeTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             // Removal is only flagged after more than 15000 ms have added up; the entity owner
             // does the actual removal.
             if (lifeTime > 15000)

@@ -83,10 +83,10 @@ namespace FunGame
                 case (int)CommunicationFace.Player:
                     currentCommunication = new Communication(playerTexture, parseText(text));
                     break;
-                case (int)CommunicationFace.EnemyThree:
+                case (int)CommunicationFace.Enemy:
                     currentCommunication = new Communication(enemyTexture, parseText(text));
                     break;
-                case (int)CommunicationFace.EnemyTwo:
+                case (int)CommunicationFace.Station:
                     currentCommunication = new Communication(enemyTexture, parseText(text));
                     break;
                 case (int)CommunicationFace.Boss:

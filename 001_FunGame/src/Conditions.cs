@@ -204,7 +204,7 @@ namespace FunGame {
       var ship_pos = ship.K.position;
       float dist_sq = 0;
       // Fighters check only their own squadron; larger ships check every enemy plus the gates.
-      if ((int)ship.Attributes.SizeType == (int)Ship.Size.FIGHTER) {
+      if ((int)ship.Attributes.SizeType == (int)SharedContent.ShipSizeType.Small) {
         var squadron = enemy.Formation.Squadron;
         foreach (var enm in squadron) {
           target = enm.Ship;

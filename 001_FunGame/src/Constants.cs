@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
-using TwinStickShooter;
 
 namespace FunGame
 {
@@ -793,7 +792,7 @@ namespace FunGame
             if (currentLevelScores.ContainsKey(id))
             {
                 ps = currentLevelScores[id];
-                writer.Write((byte)PacketType.SendCurrentPlayerScore);
+                writer.Write((byte)PacketType.CurrentScorePacket);
                 // The id is sent as one byte, so ids above 255 wrap and arrive as a different id.
                 writer.Write((byte)id);
                 writer.Write(ps.TotalDamage);
@@ -808,7 +807,7 @@ namespace FunGame
                 // for that id.
                 ps = new PlayerScore();
                 currentLevelScores.Add(id, ps);
-                writer.Write((byte)PacketType.SendCurrentPlayerScore);
+                writer.Write((byte)PacketType.CurrentScorePacket);
                 writer.Write((byte)id);
                 writer.Write(ps.TotalDamage);
                 writer.Write(ps.TotalDeaths);
@@ -828,7 +827,7 @@ namespace FunGame
             if (totalScores.ContainsKey(id))
             {
                 ps = totalScores[id];
-                writer.Write((byte)PacketType.SendTotalPlayerScore);
+                writer.Write((byte)PacketType.TotalScorePacket);
                 writer.Write((byte)id);
                 writer.Write(ps.TotalDamage);
                 writer.Write(ps.TotalDeaths);

@@ -213,9 +213,8 @@ namespace FunGame
             // Icons are loaded through their own class after the buy lists are filled.
             Icons.LoadContent(content);
 
-            // Touching Resources.Back makes sure that texture is available before the conversation
-            // assets below are read.
-            Texture2D _back = Resources.Back;
+            // Resources.Back is the BACK menu label, a string: nothing is loaded here.
+            string _back = Resources.Back;
             // Conversation assets are loaded here only to cache them, one for each mode script
             // plus the power orb one. The trigger system is initialised at the end of this method
             // and finds them by asset name.
@@ -239,6 +238,10 @@ namespace FunGame
                 "Projectiles\\Rail", "Projectiles\\AbaddonRail", "Projectiles\\Shockwave", "Projectiles\\Fire", "Projectiles\\PurpleRail"
             };
 			ProjectileTextures.LoadAttributes(projectilesAndTheirAttributes);
+
+            // Formations name their ships by ShipType; each loads the ship asset of the same name.
+            foreach (ShipType shipType in Enum.GetValues(typeof(ShipType)))
+                if (shipType != ShipType.None) ShipHelper.AddMapping(shipType, shipType.ToString());
 
             // These results are never read after loading. The point is to place the carrier, gate,
             // blank ship, station and enemy station parts in the ContentManager cache before

@@ -152,7 +152,7 @@ namespace FunGame
                     {
                         controlImage = AbaddonContent.X;
                     }
-                    else if (note.controlType == ControllerInfoType.GoToPlane)
+                    else if (note.controlType == ControllerInfoType.Docking)
                     {
                         controlImage = AbaddonContent.B;
                     }

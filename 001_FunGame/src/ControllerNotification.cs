@@ -62,7 +62,7 @@ namespace FunGame
             {
                 Vector2 organ = new Vector2(buttonImage.Width / 2, buttonImage.Height / 2);
                 // A white tint keeps the icon's own colours, so only its alpha follows the text.
-                spriteBatch.Draw(buttonImage, position, null, new Color(255, 255, 255, color.A), 0, organ, .4f, SpriteEffects.None, 1f);
+                spriteBatch.Draw(buttonImage, position, null, new Color(255, 255, 255, (int)color.A), 0, organ, .4f, SpriteEffects.None, 1f);
             }
         }
     }

@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using FunGame;
 using SharedContent;
-using XInputHelper;
+using static FunGame.XInputHelper;
 
 namespace FunGame
 {

@@ -134,15 +134,15 @@ namespace FunGame
             dockTabAbility2.NoBorder = true;
             dockTabOrbs.NoBorder = true;
 
-            dockTabMission.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabShields.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
+            dockTabMission.unSelectedColor = new Color(0, 0, 0);
+            dockTabShields.unSelectedColor = new Color(0, 0, 0);
 
-            dockTabShips.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabWeapons.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabTurrets.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabAbility1.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabAbility2.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
-            dockTabOrbs.unSelectedColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0);
+            dockTabShips.unSelectedColor = new Color(0, 0, 0);
+            dockTabWeapons.unSelectedColor = new Color(0, 0, 0);
+            dockTabTurrets.unSelectedColor = new Color(0, 0, 0);
+            dockTabAbility1.unSelectedColor = new Color(0, 0, 0);
+            dockTabAbility2.unSelectedColor = new Color(0, 0, 0);
+            dockTabOrbs.unSelectedColor = new Color(0, 0, 0);
 
             dockTabShields.UseLargeFont = false;
             dockTabMission.UseLargeFont = false;

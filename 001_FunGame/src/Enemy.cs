@@ -307,9 +307,9 @@ namespace FunGame
             {
                 // The FSM chosen here has to match the one in InitializeCurrentState, or
                 // CurrentState would belong to a different machine.
-                if (ship.Attributes.SizeType == ShipSizeType.Fighter && !ship.Attributes.Name.Contains(fighterName))
+                if (ship.Attributes.SizeType == ShipSizeType.Small && !ship.Attributes.Name.Contains(fighterName))
                 {
-                    if (ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.Shockwave)
+                    if (ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.ShockWave)
                     {
                         scene.FighterShipShockwaveAttackFSM.Update(this, scene);
                     }
@@ -325,7 +325,7 @@ namespace FunGame
                 foreach (var a in actions)
                     a.ExecuteBehavior(this);
             }
-            else if (CurrentTarget.TargetType == TargetType.Arrive)
+            else if (CurrentTarget.TargetType == TargetType.Move)
             {
                 EnemyActions enemyActions = new EnemyActions();
                 // Ships weighing 200000 or more use the transport arrival routine.
@@ -445,7 +445,7 @@ namespace FunGame
                         Entity target = GetPursueEntity(tShip, ship.FixedGuns[0].Attributes.ProjectileSpeed + arrivingSpeed, true);
                         
                         //For opimization's sake we'll use low 0.1f precision for shot scanning.
-                        if (Conditions.IsFacingTarget(ship, target, 0.1f) || ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.Shockwave)
+                        if (Conditions.IsFacingTarget(ship, target, 0.1f) || ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.ShockWave)
                         {
                             foreach (Weapon weapon in ship.FixedGuns)
                             {
@@ -479,7 +479,7 @@ namespace FunGame
                     weapon.BeamCoolDownTime = 1000;
 
                 // Carriers pick turret targets differently, unless their armor is below 25%.
-                if ((int)ship.Attributes.SizeType < (int)ShipSizeType.Carrier || ship.Armor < ship.MaxArmor * 0.25)
+                if ((int)ship.Attributes.SizeType < (int)ShipSizeType.ExtraLarge || ship.Armor < ship.MaxArmor * 0.25)
                     weapon.AITarget = turretGOB.UpdateEnemy(weapon, scene);
                 else
                     weapon.AITarget = turretGOB.UpdateEnemyCarrier(weapon, scene);
@@ -540,9 +540,9 @@ namespace FunGame
                 currentState = scene.FormationFSM.InitialState;
             else if (targetType == TargetType.Attack)
             {
-                if (ship.Attributes.SizeType == ShipSizeType.Fighter && !ship.Attributes.Name.Contains(fighterName))
+                if (ship.Attributes.SizeType == ShipSizeType.Small && !ship.Attributes.Name.Contains(fighterName))
                 {
-                    if (ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.Shockwave)
+                    if (ship.FixedGuns[0].Attributes.ProjectileType == ProjectileType.ShockWave)
                     {
                         currentState = scene.FighterShipShockwaveAttackFSM.InitialState;
                     }
@@ -654,7 +654,7 @@ namespace FunGame
             foreach (NetworkGamer remoteGamer in networkSession.RemoteGamers)
             {
                 //Write Message Header so the reading player knows how to process this message
-                packetWriter.Write((byte)NetworkMessageType.EnemyAISyncMessage);
+                packetWriter.Write((byte)PacketType.EnemySyncPacket);
 
                 //Write IDs for Enemy ship 
                 packetWriter.Write((byte)ship.NetworkID);
@@ -665,7 +665,7 @@ namespace FunGame
                 // picks its lookup from this type byte.
                 packetWriter.Write((byte)CurrentTarget.Ship.NetType);
 
-                if (CurrentTarget.Ship.NetType == NetworkEntityType.Player)
+                if (CurrentTarget.Ship.NetType == NetworkEntityType.PlayerType)
                     packetWriter.Write((byte)CurrentTarget.Ship.PoolID);
                 else
                     packetWriter.Write((byte)CurrentTarget.Ship.NetworkID);
@@ -711,7 +711,7 @@ namespace FunGame
                 if ((scene.NetworkShips).DoesNPCShipExist(netID))
                     target = scene.NetworkShips.GetNPCShip(netID);
             }
-            else if (netType != NetworkEntityType.Player)
+            else if (netType != NetworkEntityType.PlayerType)
             {
                 if (scene.NetworkShips.DoesPlayerShipExist(netID))
                     target = scene.NetworkShips.GetPlayerShip(netID);

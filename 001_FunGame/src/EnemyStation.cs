@@ -97,7 +97,7 @@ namespace FunGame {
         public void UpdateBeamWeapons(Ship ship) {
             ship.FixedGunsFiring = false;
             for (int gunIndex = 0; gunIndex < ship.Attributes.NumGuns; ++gunIndex) {
-                if (ship.FixedGuns[gunIndex].Attributes.ProjectileType == SharedContent.ProjectileType.BeamDirectional) {
+                if (ship.FixedGuns[gunIndex].Attributes.ProjectileType == SharedContent.ProjectileType.Beam) {
                     ship.FixedGuns[gunIndex].IsFiring = false;
                 }
             }
@@ -106,7 +106,7 @@ namespace FunGame {
             for (int gunIndex = 0; gunIndex < ship.Attributes.NumTurrets; ++gunIndex) {
                 Weapon thisGun = ship.Turrets[gunIndex];
 
-                if (thisGun.Attributes.ProjectileType == SharedContent.ProjectileType.BeamDirectional) {
+                if (thisGun.Attributes.ProjectileType == SharedContent.ProjectileType.Beam) {
                     thisGun.IsFiring = false;
                 }
             }
@@ -132,11 +132,11 @@ namespace FunGame {
             foreach (Ship ship in partShip) {
                 if (ship != null) {
                     ship.K.orientation = currentOrientation + angles[index];
-                    Vector2 rotatedOffset = offset[index].Rotate(currentOrientation);
+                    Vector2 rotatedOffset = Extensions.Rotate(offset[index], currentOrientation);
                     partShip[index].K.position = position + rotatedOffset * partShip[index].Scale;
                     // Tangent to the orbit, fixed at 30 regardless of rotation speed. Lead
                     // prediction reads this velocity when useRelativeSpeed is on.
-                    partShip[index].K.velocity = rotatedOffset.Rotate(-MathHelper.PiOver2);
+                    partShip[index].K.velocity = Extensions.Rotate(rotatedOffset, -MathHelper.PiOver2);
                     partShip[index].K.velocity.Normalize();
                     partShip[index].K.velocity *= 30.0f;
                     // Firing flags are cleared before the handlers below set them, so they reflect
@@ -218,7 +218,7 @@ namespace FunGame {
             ship.TurretsFiring = false;
             for (int gunIndex = 0; gunIndex < ship.Attributes.NumTurrets; ++gunIndex) {
                 Weapon thisGun = ship.Turrets[gunIndex];
-                if (thisGun.Attributes.ProjectileType == SharedContent.ProjectileType.BeamDirectional) {
+                if (thisGun.Attributes.ProjectileType == SharedContent.ProjectileType.Beam) {
                     thisGun.BeamCoolDownTime = 1000;
                 }
 
@@ -255,7 +255,7 @@ namespace FunGame {
         public void HandleShooting(Ship ship) {
             if (ship.Attributes.NumGuns < 1) return;
             foreach (Weapon gun in ship.FixedGuns) {
-                if (gun.Attributes.ProjectileType == SharedContent.ProjectileType.BeamDirectional) {
+                if (gun.Attributes.ProjectileType == SharedContent.ProjectileType.Beam) {
                     gun.BeamCoolDownTime = 1000;
                 }
                 gun.IsFiring = true;

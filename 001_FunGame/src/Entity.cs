@@ -9,16 +9,6 @@ using Microsoft.Xna.Framework.Input;
 namespace FunGame
 {
     /// <summary>
-    /// Kinds of entity an Entity can be tagged with; the tag is only stored here and has no effect
-    /// on drawing.
-    /// </summary>
-    public enum EntityType
-    {
-        Player,
-        Unit
-    }
-    
-    /// <summary>
     /// Base for drawn objects, holding kinematics, steering and sprite settings. Removable starts
     /// true until Initialize runs.
     /// </summary>

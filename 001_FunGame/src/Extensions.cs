@@ -36,7 +36,7 @@ namespace FunGame
         /// pf is written only on failure and left as passed on success. This requires a Live
         /// sign-in and the purchase-content privilege.
         /// </summary>
-        public static bool CanPlayerBuyGame(PlayerIndex player, ref PurchaseFailure pf )
+        public static bool CanPlayerBuyGame(this PlayerIndex player, ref PurchaseFailure pf )
         {
             var gamer = Gamer.SignedInGamers[player];
 
@@ -83,7 +83,7 @@ namespace FunGame
             return v;
         }
 
-        public static bool Onscreen(Vector2 position)
+        public static bool Onscreen(this Vector2 position)
         {
             // The visible radius shrinks as zoom grows, e.g. 333 units at zoom 2. Comparing
             // squared distances avoids a square root.

@@ -41,8 +41,8 @@ namespace FunGame
         {
             foreach(Enemy e in this.squadron)
             {
-                // Ships of size Mega or larger ignore squadron orders.
-                if (e != this.leader && e.Ship.Attributes.SizeType < SharedContent.SizeType.Mega)
+                // Ships of size ExtraLarge or larger ignore squadron orders.
+                if (e != this.leader && e.Ship.Attributes.SizeType < SharedContent.ShipSizeType.ExtraLarge)
                 {
                     e.RecieveOrders(target);
                     // An attack order marks ships as away; AreShipsReturned is true when none are

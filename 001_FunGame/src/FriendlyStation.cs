@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using CommData;
 using SharedContent;
 
 namespace FunGame
@@ -108,7 +107,7 @@ namespace FunGame
                     turret.BeamCoolDownTime = 1000;
                 }
 
-                turret.AITarget = turretGob.UpdateFriendly(turret, scene.EnemyShips, ShipSizeType.FIGHTER);
+                turret.AITarget = turretGob.UpdateFriendly(turret, scene.EnemyShips, ShipSizeType.Small);
 
                 //damage turret
                 if (!Ship.IsWarping && !Ship.Removable && !turretRepaired[i])

@@ -18,7 +18,8 @@ namespace FunGame
         private const int initialArmor = 12500;
         public static readonly string[] AbaddonTurretFileStrings = new string[]
         {
-            "Graphics\\Turrets\\20mmTurretPlatform1"
+            "Weapons/AbaddonLaserTurretDamaged", "Weapons/AbaddonLaserTurret", "Weapons/AbaddonSeekerTurret",
+            "Weapons/AbaddonRocketTurret", "Weapons/AbaddonBeamTurret", "Weapons/AbaddonRailTurret"
         };
 
         /// <summary>
@@ -32,7 +33,7 @@ namespace FunGame
 
         public static readonly ShipSizeType[] AbaddonTurretMinimumSizes = new ShipSizeType[]
         {
-            ShipSizeType.Huge, ShipSizeType.Massive, ShipSizeType.Gargantuan
+            ShipSizeType.Small, ShipSizeType.Small, ShipSizeType.Medium, ShipSizeType.Large, ShipSizeType.ExtraLarge, ShipSizeType.ExtraLarge
         };
 
         private int currentAmbushKills = 0;

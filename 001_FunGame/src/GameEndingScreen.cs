@@ -636,7 +636,7 @@ namespace FunGame
                     networkSession.SessionProperties[3] = 0;
                 else
                     networkSession.SessionProperties[3] = 1;
-                networkSession.SessionProperties[0] = (int)NetworkSessionStatus.GameEnded;
+                networkSession.SessionProperties[0] = (int)CurrentNetworkState.EndGame;
                 networkSession.EndGame();
 
             }
@@ -677,7 +677,7 @@ namespace FunGame
                 // EndGame in LoadContent had no effect yet.
                 if (networkSession.IsHost && networkSession.SessionState == NetworkSessionState.Playing)
                 {
-                    networkSession.SessionProperties[0] = (int)NetworkSessionStatus.GameEnded;
+                    networkSession.SessionProperties[0] = (int)CurrentNetworkState.EndGame;
                     networkSession.EndGame();
                 }
 

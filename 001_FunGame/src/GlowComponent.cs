@@ -25,8 +25,8 @@ namespace FunGame
         private RenderTarget2D renderTarget1;
         private RenderTarget2D renderTarget2;
         /// <summary>
-        /// Must hold at least as many entries as the effect's SampleWeights array. SetValue uploads
-        /// the whole array.
+        /// Must hold at least as many entries as the effect's SampleWeights array; it is cut to
+        /// that length before SetValue.
         /// </summary>
         private float[] sampleWeights = new float[100];
         private Vector2[] sampleOffsets = new Vector2[100];
@@ -115,16 +115,16 @@ namespace FunGame
             // 2 comes out as 1364.
             height /= 2;
             this.renderTarget1 = new RenderTarget2D(this.GraphicsDevice, width, height,
-                                                      1, format);
+                                                      false, format, DepthFormat.None);
             this.renderTarget2 = new RenderTarget2D(this.GraphicsDevice, width, height,
-                                                      1, format);
+                                                      false, format, DepthFormat.None);
 
             // The glow blur target has to be full-sized.
             this.blurTarget = new RenderTarget2D(this.GraphicsDevice, width * 2, height * 2,
-                                                      1, format);
+                                                      false, format, DepthFormat.None);
 
             this.motionTrailTarget = new RenderTarget2D(this.GraphicsDevice, width, height,
-                                                      1, format);
+                                                      false, format, DepthFormat.None);
         }
 
         protected override void UnloadContent()
@@ -320,6 +320,9 @@ namespace FunGame
             }
 
             // Tell the effect about our new filter settings.
+            // MonoGame sets one element per array entry, so pass exactly sampleCount entries.
+            Array.Resize(ref this.sampleWeights, sampleCount);
+            Array.Resize(ref this.sampleOffsets, sampleCount);
             weightsParameter.SetValue(this.sampleWeights);
             offsetsParameter.SetValue(this.sampleOffsets);
         }

@@ -126,7 +126,7 @@ namespace FunGame
             if (screen.ScreenManager.LocalGameData.GameMode == GameMode.Tutorial && ! screen.ScreenManager.LocalGameData.FirstTutorialGuardianPurchased && ! menuEntries[selectedMenuEntry].Name.Contains("Guardian"))
             {
                 PurchaseFail(playerIndex, FailReason.NotEnoughCash);
-                this.CurrentGuardianTime = this.GuardianDisplayTime;
+                this.CurrentGuardianTime = GuardianDisplayTime;
                 return;
             }
 

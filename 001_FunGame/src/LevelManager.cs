@@ -1071,11 +1071,11 @@ namespace FunGame
                 rand.NextDouble();
                 if (i == 0)
                 {
-                    enemyCluster.EnemyNames.Add(ShipType.DESTROYER_GUNBOATSTANDARD);
+                    enemyCluster.EnemyNames.Add(ShipType.EnemyDestroyerLaser1);
                 }
                 else
                 {
-                    enemyCluster.EnemyNames.Add(ShipType.GUNBOAT_STANDARD);
+                    enemyCluster.EnemyNames.Add(ShipType.EnemyGunBoatLaser1);
                 }
             }
 
@@ -1228,7 +1228,7 @@ namespace FunGame
             {
                 if (i < levelData.StaticEntities.Count)
                 {
-                    if (levelData.StaticEntities[i].Type == NeutralType.GATE)
+                    if (levelData.StaticEntities[i].Type == NeutralType.EnemyGate)
                     {
                         // Pool ids count down from 255, so slots 0 to 3 get ids 255 to 252.
                         Ship gate = scene.AddShip(Extensions.Rotate(levelData.StaticEntities[i].Position, randomAngle), EntityType.NEUTRAL_TYPE, NetworkEntityType.DontCare, 256-i-1, false);
@@ -1236,7 +1236,7 @@ namespace FunGame
                         gate.LayerDepth = 0.2f;
                         gates[i] = gate;
                     }
-                    else if (levelData.StaticEntities[i].Type == NeutralType.FRIENDLY_STATION)
+                    else if (levelData.StaticEntities[i].Type == NeutralType.FriendlyStation)
                     {
                         Boolean warpIn = true;
                         if (scene.LocalGameData.CurrentLevel == 6)
@@ -1248,7 +1248,7 @@ namespace FunGame
                         scene.AlliedStation.LoadContent();
                         gates[i] = scene.AlliedStation.Ship;
                     }
-                    else if (levelData.StaticEntities[i].Type == NeutralType.PROTECT_ME)
+                    else if (levelData.StaticEntities[i].Type == NeutralType.HiddenTarget)
                     {
                         Ship gateBlank = scene.AddShip(Extensions.Rotate(levelData.StaticEntities[i].Position, randomAngle), EntityType.NEUTRAL_TYPE, NetworkEntityType.DontCare, 256-i-1, false);
                         gateBlank.LoadContent("BlankShip");
@@ -1285,7 +1285,7 @@ namespace FunGame
             Target newTarget = new Target();
             newTarget.Ship = Gates[levelData.AbaddonMoveIndex];
 
-            if (levelData.AbaddonMoveType == AbaddonMovement.OUT || levelData.AbaddonMoveType == AbaddonMovement.STAY_BACK)
+            if (levelData.AbaddonMoveType == AbaddonMovement.Move || levelData.AbaddonMoveType == AbaddonMovement.Still)
             {
                 newTarget.TargetType = TargetType.Move;
             }

@@ -153,7 +153,7 @@ namespace FunGame
                 // Session property 1 holds the current level and property 0 holds the game state.
                 // Other screens can read them to see that the host is shopping between levels.
                 networkSession.SessionProperties[1] = ScreenManager.LocalGameData.CurrentLevel;
-                networkSession.SessionProperties[0] = (int)GameState.Shopping;
+                networkSession.SessionProperties[0] = (int)CurrentNetworkState.LevelTransition;
             }
         }
 

@@ -134,7 +134,7 @@ namespace FunGame
 			// Darken down any other screens that were drawn beneath the popup.
 			ScreenManager.FadeBackBufferToBlack(TransitionAlpha);
 
-			Color backgroundColor = new Color(0, 124, 156, TransitionAlpha);
+			Color backgroundColor = new Color(0, 124, 156, (int)TransitionAlpha);
 
 			// Calculate the size of the message box.
 			Viewport viewport = ScreenManager.GraphicsDevice.Viewport;

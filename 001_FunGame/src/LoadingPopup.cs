@@ -12,8 +12,8 @@ namespace FunGame
 {
     /// <summary>
     /// A popup that stays on top of the current screen while a loading
-    /// method (such as saving or reading player data) runs, redrawing a
-    /// spinner and a status message from a background thread.
+    /// method (such as saving or reading player data) runs, showing a
+    /// spinner and a status message.
     /// </summary>
     class LoadingPopup : GameScreen
     {
@@ -34,7 +34,11 @@ namespace FunGame
         EventWaitHandle backgroundThreadExit;
         NetworkSession networkSession;
         IMessageDisplay messageDisplay;
-        GameTime loadStartTime;
+        /// <summary>
+        /// Set by Draw; Update loads only after the popup has been drawn, so that frame stays on view
+        /// while the load blocks the main thread.
+        /// </summary>
+        bool drawn;
 
         TimeSpan loadAnimationTimer;
         public static Vector2[] levelPositions =
@@ -80,8 +84,6 @@ namespace FunGame
                 backgroundThread = new Thread(BackgroundWorkerThread);
                 backgroundThreadExit = new ManualResetEvent(false);
 
-                graphicsDevice = screenManager.GraphicsDevice;
-
                 // Find out if there is a network session in progress.
                 IServiceProvider services = screenManager.Game.Services;
 
@@ -119,22 +121,20 @@ namespace FunGame
                                     bool coveredByOtherScreen, bool stillActive)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen, stillActive);
-            // The whole load happens inside one Update call once the popup is active.
-            if (IsActive)
+            // The whole load happens inside one Update call once the popup is active and drawn.
+            if (IsActive && drawn)
             {
                 if (backgroundThread != null)
                 {
-                    loadStartTime = gameTime;
-
-                    // Started before the load so the spinner keeps moving while the main thread is
-                    // blocked.
+                    // Started before the load so the network session is pumped while the main
+                    // thread is blocked.
                     backgroundThread.Start();
                 }
-                // Removed before the blocking load; the popup's overlay is then drawn only by the
-                // worker through DrawSpecial.
+                // Removed before the blocking load; the frame last drawn keeps showing the popup
+                // until the load returns.
                 this.ScreenManager.RemoveScreen(this);
                 ExecuteLoading();
-                // Keeps the worker drawing for at least one more second after the load returns, so
+                // Keeps the popup on view for at least one more second after the load returns, so
                 // even a quick save leaves the popup visible.
                 Thread.Sleep(1000);
                 if (backgroundThread != null)
@@ -154,14 +154,10 @@ namespace FunGame
         /// <summary>
         /// Draws the loading screen.
         /// </summary>
-        public void DrawSpecial(GameTime gameTime)
+        public override void Draw(GameTime gameTime)
         {
             if (loadingIsSlow)
             {
-                // draw the last screen for the background
-
-                this.ScreenManager.Draw(gameTime);
-
                 SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
                 SpriteFont font = ScreenManager.MediumFont;
                 Color normalColor = Color.White;
@@ -234,81 +230,21 @@ namespace FunGame
                 // end drawing
                 spriteBatch.End();
             }
+            drawn = true;
         }
 
 
         /// <summary>
-        /// Separate thread that redraws the loading screen while the real
+        /// Separate thread that pumps the network session while the real
         /// game is busy loading its content.
         /// </summary>
         void BackgroundWorkerThread()
         {
-            long lastTime = Stopwatch.GetTimestamp();
-
-            // Keep redrawing the loading screen until we exit.
             while (!backgroundThreadExit.WaitOne(33, false))
             {
-                GameTime gameTime = GetGameTime(ref lastTime);
-
-                DrawLoadAnimation(gameTime);
-
                 UpdateNetworkSession();
             }
         }
-
-        /// <summary>
-        /// Calculates game timing info for use by the background worker thread.
-        /// </summary>
-        /// <param name="lastTime">The timestamp when the method was last called.  After the method
-        /// returns it will be set to the current time.</param>
-        /// <returns>A GameTime object representing the amount of time
-        /// since lastTime.</returns>
-        GameTime GetGameTime(ref long lastTime)
-        {
-            long ticksNow = Stopwatch.GetTimestamp();
-
-            long ticksSinceLastDraw = ticksNow - lastTime;
-            lastTime = ticksNow;
-
-            TimeSpan timeSinceLastDraw = TimeSpan.FromTicks(ticksSinceLastDraw * TimeSpan.TicksPerSecond /
-                                                            Stopwatch.Frequency);
-
-            return new GameTime(loadStartTime.TotalRealTime + timeSinceLastDraw, timeSinceLastDraw,
-                                loadStartTime.TotalGameTime + timeSinceLastDraw, timeSinceLastDraw);
-        }
-
-        /// <summary>
-        /// Helper for drawing the loading screen from the background thread.
-        /// </summary>
-        void DrawLoadAnimation(GameTime gameTime)
-        {
-            // No Clear here, because DrawSpecial repaints the background through
-            // ScreenManager.Draw.
-            if (graphicsDevice == null || graphicsDevice.IsDisposed)
-                return;
-
-            try
-            {
-                DrawSpecial(gameTime);
-
-                if (messageDisplay != null)
-                {
-                    messageDisplay.Update(gameTime);
-                    messageDisplay.Draw(gameTime);
-                }
-
-                graphicsDevice.Present();
-            }
-            catch
-            {
-                // If anything went wrong drawing the load animation, it probably
-                // means the real loading is complete and the game is re-using the
-                // graphics device.  Rather than crash, just exit out of the loading
-                // thread early.
-                graphicsDevice = null;
-            }
-        }
-
 
         /// <summary>
         /// Helper for updating the network session from the background thread.

@@ -28,8 +28,9 @@ namespace FunGame
     class LoadingScreen : GameScreen
     {
         /// <summary>
-        /// When true, a worker thread redraws this screen during the load; when false, Draw shows
-        /// nothing of its own and no thread is created.
+        /// When true, Draw shows this screen, which stays on view while Update loads, and a worker
+        /// thread pumps the network session during the load; when false, Draw shows nothing of its
+        /// own and no thread is created.
         /// </summary>
         bool loadingIsSlow;
         /// <summary>
@@ -47,11 +48,6 @@ namespace FunGame
         EventWaitHandle backgroundThreadExit;
         NetworkSession networkSession;
         IMessageDisplay messageDisplay;
-        /// <summary>
-        /// Captured just before the worker starts and used as the base for the GameTime values it
-        /// builds.
-        /// </summary>
-        GameTime loadStartTime;
 
         TimeSpan loadAnimationTimer;
         /// <summary>
@@ -137,10 +133,6 @@ namespace FunGame
                 // returns true and its loop ends.
                 backgroundThreadExit = new ManualResetEvent(false);
 
-                // Only assigned on the slow path; DrawLoadAnimation does nothing while this is
-                // null.
-                graphicsDevice = screenManager.GraphicsDevice;
-
                 // Find out if there is a network session in progress.
                 IServiceProvider services = screenManager.Game.Services;
 
@@ -188,11 +180,10 @@ namespace FunGame
                 {
                     if (backgroundThread != null)
                     {
-                        loadStartTime = gameTime;
-
                         // Started before AddScreen, because adding the new screens can block this
-                        // thread for a long time while the worker keeps drawing and pumping the
-                        // network session.
+                        // thread for a long time while the worker keeps pumping the network
+                        // session. Only this thread may draw; the frame Draw last presented stays
+                        // on view meanwhile.
                         backgroundThread.Start();
                     }
 
@@ -379,91 +370,17 @@ namespace FunGame
         bool signalExit1 = false;
         bool signalExit2 = false;
         /// <summary>
-        /// Separate thread that redraws the loading screen while the real
+        /// Separate thread that pumps the network session while the real
         /// game is busy loading its content.
         /// </summary>
         void BackgroundWorkerThread()
         {
-            // Waits 33 ms between frames, giving roughly 30 redraws per second until the exit
-            // event is Set.
-            long lastTime = Stopwatch.GetTimestamp();
-
-            // Keep redrawing the loading screen until we exit.
+            // Pumps about 30 times per second until the exit event is Set.
             while (!backgroundThreadExit.WaitOne(33, false))
             {
-                GameTime gameTime = GetGameTime(ref lastTime);
-
-                DrawLoadAnimation(gameTime);
-
                 UpdateNetworkSession();
             }
         }
-
-        /// <summary>
-        /// Calculates game timing info for use by the background worker thread.
-        /// </summary>
-        /// <param name="lastTime">The timestamp when the method was last called.  After the method
-        /// returns it will be set to the current time.</param>
-        /// <returns>A GameTime object representing the amount of time
-        /// since lastTime.</returns>
-        GameTime GetGameTime(ref long lastTime)
-        {
-            long ticksNow = Stopwatch.GetTimestamp();
-
-            // Only the interval since the previous call is measured; lastTime is advanced so the
-            // next frame times just its own interval.
-            long ticksSinceLastDraw = ticksNow - lastTime;
-            lastTime = ticksNow;
-
-            // Converts Stopwatch ticks to 100 ns TimeSpan ticks, multiplying first to keep
-            // precision. With a frequency of 3,000,000, 99,000 ticks become 99,000 * 10,000,000 /
-            // 3,000,000 = 330,000, which is 33 ms.
-            TimeSpan timeSinceLastDraw = TimeSpan.FromTicks(ticksSinceLastDraw * TimeSpan.TicksPerSecond /
-                                                            Stopwatch.Frequency);
-
-            // The totals are the load start plus only this interval and do not grow across frames;
-            // animations advance from the elapsed value.
-            return new GameTime(loadStartTime.TotalRealTime + timeSinceLastDraw, timeSinceLastDraw,
-                                loadStartTime.TotalGameTime + timeSinceLastDraw, timeSinceLastDraw);
-        }
-
-        /// <summary>
-        /// Helper for drawing the loading screen from the background thread.
-        /// </summary>
-
-        void DrawLoadAnimation(GameTime gameTime)
-        {
-            // Null either on the fast path or after a failed draw; from then on the worker only
-            // pumps the network session.
-            if (graphicsDevice == null || graphicsDevice.IsDisposed)
-                return;
-
-            try
-            {
-                // The worker builds the whole frame itself, since the main loop is blocked in
-                // Update.
-                graphicsDevice.Clear(Color.Black);
-
-                Draw(gameTime);
-
-                if (messageDisplay != null)
-                {
-                    messageDisplay.Update(gameTime);
-                    messageDisplay.Draw(gameTime);
-                }
-
-                graphicsDevice.Present();
-            }
-            catch
-            {
-                // If anything went wrong drawing the load animation, it probably
-                // means the real loading is complete and the game is re-using the
-                // graphics device.  Rather than crash, just exit out of the loading
-                // thread early.
-                graphicsDevice = null;
-            }
-        }
-
 
         /// <summary>
         /// Helper for updating the network session from the background thread.

@@ -266,7 +266,7 @@ namespace FunGame
 
                     // The mode is taken from the session property set by the host, so all machines
                     // play the same mode.
-                    ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[(int)PropertyId.scoreMode].Value;
+                    ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[(int)SessionProperty.GameMode].Value;
 
                     GameplayScreen gameplayScreen = new GameplayScreen(networkSession, false);
 
@@ -357,15 +357,15 @@ namespace FunGame
                     {
                         // The mode cycles 0, 1, 2, 3, 4 and then wraps to 0; an unset property
                         // also becomes 0.
-                        if (((int?)networkSession.SessionProperties[(int)PropertyId.scoreMode] >= 4) || ((int?)networkSession.SessionProperties[(int)PropertyId.scoreMode] == null))
+                        if (((int?)networkSession.SessionProperties[(int)SessionProperty.GameMode] >= 4) || ((int?)networkSession.SessionProperties[(int)SessionProperty.GameMode] == null))
                         {
-                            networkSession.SessionProperties[(int)PropertyId.scoreMode] = 0;
+                            networkSession.SessionProperties[(int)SessionProperty.GameMode] = 0;
                         }
                         else
                         {
-                            networkSession.SessionProperties[(int)PropertyId.scoreMode]++;
+                            networkSession.SessionProperties[(int)SessionProperty.GameMode]++;
                         }
-                        ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[(int)PropertyId.scoreMode].Value;
+                        ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[(int)SessionProperty.GameMode].Value;
                     }
                 }
                 else if (input.IsMenuCancel(playerIndex, out playerIndex))
@@ -487,7 +487,7 @@ namespace FunGame
             // Caps the mode image at 212 alpha but lets the screen transition fade it further.
             color.A = Math.Min(color.A, TransitionAlpha);
 
-            GameMode gameMode = (GameMode)networkSession.SessionProperties[(int)PropertyId.scoreMode].Value;
+            GameMode gameMode = (GameMode)networkSession.SessionProperties[(int)SessionProperty.GameMode].Value;
 
             Texture2D mode = AbaddonContent.GetModeTexture(gameMode);
 
@@ -740,7 +740,7 @@ namespace FunGame
                 spriteBatch.Draw(rankIcon, new Rectangle((int)position.X, (int)position.Y, 50, 50), Color.White);
 
                 // Draw high score
-                GameMode gameMode = (GameMode)networkSession.SessionProperties[(int)PropertyId.scoreMode].Value;
+                GameMode gameMode = (GameMode)networkSession.SessionProperties[(int)SessionProperty.GameMode].Value;
 
                 if ((gameMode != GameMode.Deathmatch) && (gameMode != GameMode.Practice))
                 {

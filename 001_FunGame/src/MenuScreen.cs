@@ -275,7 +275,7 @@ namespace FunGame
                 Color tempColor;
                 tempColor = iguiColor;
                 // Spinners are drawn at most half-transparent, with alpha capped at 126.
-                tempColor.A = (byte)Math.Min(iguiColor.A, 126);
+                tempColor.A = (byte)Math.Min(iguiColor.A, (byte)126);
                 this.ScreenManager.SpriteBatch.Draw(spinner, new Vector2(rectanglePosition.X, rectanglePosition.Y) + new Vector2(428.5f, 300.44f), null, tempColor, orientation, new Vector2(spinner.Width + 1, spinner.Height + 1) / 2, .401f, SpriteEffects.None, 0f);
                 // The second spinner turns twice as fast in the opposite direction, offset by a
                 // quarter turn.
@@ -310,7 +310,7 @@ namespace FunGame
                 Vector2 titlePosition = new Vector2(1066 / 2, 80);
                 Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
                 // The title fades with TransitionAlpha.
-                Color titleColor = new Color(192, 192, 192, TransitionAlpha);
+                Color titleColor = new Color(192, 192, 192, (int)TransitionAlpha);
                 float titleScale = 1.25f;
                 titlePosition.Y -= transitionOffset * 100;
                 spriteBatch.DrawString(font, menuTitle, titlePosition, titleColor, 0,

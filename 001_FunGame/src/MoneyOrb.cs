@@ -319,7 +319,7 @@ namespace FunGame
 				float minDistance = 100000000;
 				Vector2 collisionPoint = Vector2.Zero;
 				List<Ship> shipList = null;
-				if (ownerType == EntityType.PlayerType)
+				if (ownerType == EntityType.PLAYER_TYPE)
 					shipList = scene.EnemyShips;
 				else
 					shipList = scene.FriendlyShips;
@@ -354,7 +354,7 @@ namespace FunGame
 						// Each frame of contact costs the wall 0.75 energy and the ship 1 damage.
 						// Invulnerable ships still spark but drain nothing.
 						energy -= .75f;
-						temp.ProcessCollision (1, DamageType.explosive, ProjectileType.WallOfDeath, ownerNetType, ownerNetID);
+						temp.ProcessCollision (1, DamageType.Normal, ProjectileType.WallOfDeath, ownerNetType, ownerNetID);
 					}
 					// Sparks grow with ship size. A collision radius of 1000 gives 1000^1.5 /
 					// 20000 ≈ 1.58, truncated to 1, plus 1, so 2 particles.
@@ -369,7 +369,7 @@ namespace FunGame
             if (orbType == OrbType.GravityWell)
             {
                 List<Ship> shipList = null;
-                if (ownerType == EntityType.PlayerType)
+                if (ownerType == EntityType.PLAYER_TYPE)
                     shipList = scene.EnemyShips;
                 else
                     shipList = scene.FriendlyShips;
@@ -486,8 +486,8 @@ namespace FunGame
                     s.K.velocity += vel;
 					s.IsGravWelled = true;
 					// Non-player drones inside the well also receive a zero-damage collision.
-					if (s.Attributes.SizeType == ShipSize.Drone && s.Type != EntityType.PlayerType)
-						s.ProcessCollision(0, DamageType.explosive, ProjectileType.WallOfDeath, ownerNetType, ownerNetID,true);
+					if (s.Attributes.SizeType == ShipSizeType.Small && s.Type != EntityType.PLAYER_TYPE)
+						s.ProcessCollision(0, DamageType.Normal, ProjectileType.WallOfDeath, ownerNetType, ownerNetID,true);
                 }
             }
         }

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 using FunGame;
-using FunGame.ScreenManagement;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 
@@ -120,7 +119,7 @@ namespace FunGame
                 (int)textSize.Y + 32);
 
             // compute the color to draw in, which fades with the screen transition.
-            Color textColor = new Color(255, 255, 255, TransitionAlpha);
+            Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
 
             // Start the spriteBatch and draw the rectangle

@@ -69,8 +69,8 @@ namespace FunGame
         private const int notificationDuration = 3500;
         private const int maxNotifications = 4;
         private const int lineHeight = 20;
-        private static Queue<Notification> currentNotifications;
-        private static List<Notification> notificationLog;
+        private static Queue<Notification> currentNotifications = new Queue<Notification>();
+        private static List<Notification> notificationLog = new List<Notification>();
         private static NotePool notePool;
 
         private static float xScale;
@@ -87,6 +87,36 @@ namespace FunGame
         public static void Clear()
         {
             currentNotifications.Clear();
+        }
+
+        /// <summary>
+        /// A notice whose text is already showing is not added again, and false is returned. The
+        /// oldest notice gives way when four are showing.
+        /// </summary>
+        public static bool AddNotification(string text, Vector2 position, Color color, bool showPosition, bool addToLog, double timeStamp)
+        {
+            foreach (Notification note in currentNotifications)
+            {
+                if (note.Text == text)
+                    return false;
+            }
+            if (currentNotifications.Count == maxNotifications)
+                currentNotifications.Dequeue();
+            Notification newNote = new Notification(text, position, showPosition, color);
+            newNote.TimeStamp = timeStamp;
+            currentNotifications.Enqueue(newNote);
+            if (addToLog)
+                notificationLog.Add(newNote);
+            return true;
+        }
+
+        public static void Update(GameTime gameTime)
+        {
+            foreach (Notification note in currentNotifications)
+                note.TimeSinceCreation += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+            // The queue is in order of age, so expired notices are always at the front.
+            while (currentNotifications.Count > 0 && currentNotifications.Peek().TimeSinceCreation > notificationDuration)
+                currentNotifications.Dequeue();
         }
 
     }

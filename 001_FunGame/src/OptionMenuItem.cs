@@ -104,19 +104,19 @@ namespace FunGame
 			// Checkbox and bar sit a fixed 350 pixels right of the label start, so labels longer
 			// than that overlap them.
 			Vector2 posBox = position + new Vector2(350, 0);
-			if (oType == OptionType.Check)
+			if (oType == OptionType.Checkbox)
 			{
-				spriteBatch.Draw(boxTexture, new Rectangle((int)posBox.X, (int)posBox.Y, 32, 32), null, new Color(0,255,0,screen.TransitionAlpha), 0,
+				spriteBatch.Draw(boxTexture, new Rectangle((int)posBox.X, (int)posBox.Y, 32, 32), null, new Color(0,255,0,(int)screen.TransitionAlpha), 0,
 					new Vector2(boxTexture.Width / 2, boxTexture.Height / 2), SpriteEffects.None, 0.5f);
 				if (IsChecked)
-					spriteBatch.Draw(checkTexture, new Rectangle((int)posBox.X, (int)posBox.Y, SpaceBetween, SpaceBetween), null, new Color(255,255,255,screen.TransitionAlpha), 0,
+					spriteBatch.Draw(checkTexture, new Rectangle((int)posBox.X, (int)posBox.Y, SpaceBetween, SpaceBetween), null, new Color(255,255,255,(int)screen.TransitionAlpha), 0,
 						new Vector2(checkTexture.Width / 2, checkTexture.Height / 2), SpriteEffects.None, 0.5f);
 			}
 			else if (oType == OptionType.Slider)
 			{
 				// Both the destination width and the source width scale by SliderValue, so the bar
 				// is cropped rather than stretched; at 0.5 it shows the left 100 of 200 pixels.
-				spriteBatch.Draw(barTexture, new Rectangle((int)posBox.X + 4, (int)posBox.Y, (int)(200 * SliderValue), 28), new Rectangle(0, 0, (int)(200 * SliderValue), 28), new Color(255,255,255,screen.TransitionAlpha), 0,
+				spriteBatch.Draw(barTexture, new Rectangle((int)posBox.X + 4, (int)posBox.Y, (int)(200 * SliderValue), 28), new Rectangle(0, 0, (int)(200 * SliderValue), 28), new Color(255,255,255,(int)screen.TransitionAlpha), 0,
 					new Vector2(barTexture.Width / 4, barTexture.Height / 2), SpriteEffects.None, 0.5f);
 			}
 		}

@@ -163,7 +163,7 @@ namespace FunGame
             {
                 xButton = AbaddonContent.controller2;
             }
-            if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.StraightOnly)
+            if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.PointAndThrust)
             {
                 xButton = AbaddonContent.controller1;
             }

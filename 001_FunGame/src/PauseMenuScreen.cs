@@ -85,8 +85,8 @@ namespace FunGame
         {
             PlayerIndex playerIndex;
             // Back swaps this menu for the scores screen. base.HandleInput still runs afterwards.
-            // In single-player the scores screen gets a null session.
-            if (input.IsNewButtonPress(Buttons.Back, ControllingPlayer, out playerIndex))
+            // In single-player there are no scores to show, so Back does nothing.
+            if (networkSession != null && input.IsNewButtonPress(Buttons.Back, ControllingPlayer, out playerIndex))
             {
                 ScreenManager.AddScreen(new ScoresScreen(networkSession), ControllingPlayer);
                 this.ExitScreen();
@@ -208,7 +208,7 @@ namespace FunGame
             {
                 buttonPress = AbaddonContent.controller2;
             }
-            if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.NoRotationMotion)
+            if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.PointAndThrust)
             {
                 buttonPress = AbaddonContent.controller1;
             }

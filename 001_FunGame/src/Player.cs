@@ -258,7 +258,7 @@ namespace FunGame
                 }
 
                 //Thrust With Left Stick
-                if (inputStatus.CurrentMovementType == MovementType.Thrust)
+                if (inputStatus.CurrentMovementType == MovementType.PointAndThrust)
                 {
                     // Twin-stick mode thrusts along the left stick. Otherwise thrust always
                     // follows the nose.

@@ -130,7 +130,7 @@ namespace FunGame
                 return;
             }
 
-            if (currentTarget.Ship != null && currentTarget.TargetType == TargetType.Station)
+            if (currentTarget.Ship != null && currentTarget.TargetType == TargetType.Move)
             {
                 ArriveToCurrentTarget();
             }
@@ -371,8 +371,8 @@ namespace FunGame
             }
 
 
-            float desiredOrientation = AngleHelper.GetAngle(velocity);
-            float currentOrientation = AngleHelper.GetAngle(ship.K.velocity);
+            float desiredOrientation = (float)AngleHelper.GetAngle(velocity);
+            float currentOrientation = (float)AngleHelper.GetAngle(ship.K.velocity);
 
             // Position is snapped only when neither copy is on screen, or the camera is zoomed far
             // out, and only if they are more than 450 units apart, so visible ships are not seen
@@ -509,7 +509,7 @@ namespace FunGame
                     foreach (Ship enemyShip in scene.EnemyShips)
                     {
                         if (enemyShip.Removable == false && enemyShip.IsWarping == false)
-                            if (enemyShip.Attributes.SizeType == SharedContent.ShipSizeType.Abaddon || enemyShip.Attributes.SizeType == SharedContent.ShipSizeType.Battlecruiser)
+                            if (enemyShip.Attributes.SizeType == SharedContent.ShipSizeType.ExtraLarge)
                             {
                                 float distance = Vector2.Distance(ship.K.position, enemyShip.K.position);
                                 if (distance < closestDistance)

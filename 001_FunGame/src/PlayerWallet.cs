@@ -15,11 +15,11 @@ namespace FunGame
         }
 
         /// <summary>
-        /// This restores Cash from the saved PreviousCash value.
+        /// This saves the current Cash as PreviousCash.
         /// </summary>
         public void SetPreviousCash()
         {
-            Cash = PreviousCash;
+            PreviousCash = Cash;
         }
 
         public void SetString(String str)

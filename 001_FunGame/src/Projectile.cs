@@ -264,9 +264,9 @@ namespace FunGame
             //adjust the glow of this guy if he's one of the special
             //projectiles(beams/missiles)
 
-            if (attributes.ProjectileType == ProjectileType.BEAM_TYPE ||
+            if (attributes.ProjectileType == ProjectileType.Beam ||
                 attributes.FileName.Contains("line") ||
-                (attributes.ProjectileType == ProjectileType.MISSILE_TYPE && Scene.camera.zoom > 0.06f))
+                (attributes.ProjectileType == ProjectileType.Rocket && Scene.camera.zoom > 0.06f))
             {
                 // Pulses glow between 0.5 and 1.0 and alpha around 0.7 of full, for beams, line
                 // sprites and missiles when zoomed in.
@@ -280,7 +280,7 @@ namespace FunGame
             {
                 glowAmount = 0.0f;
             }
-            if (attributes.ProjectileType == ProjectileType.MISSILE_TYPE)
+            if (attributes.ProjectileType == ProjectileType.Rocket)
             {
                 K.rotation = 0.25f;
             }
@@ -291,7 +291,7 @@ namespace FunGame
             }
 
             //scale up laser bullets, if we're really zoomed out
-            if (attributes.ProjectileType == ProjectileType.BULLET_TYPE && Scene.camera.zoom <
+            if (attributes.ProjectileType == ProjectileType.Laser && Scene.camera.zoom <
                 0.09)
             {
                 // Below zoom 0.09 bullets grow towards twice their base scale, e.g. zoom 0.045
@@ -310,7 +310,7 @@ namespace FunGame
                 scale = Attributes.Scale;
             }
             //adjust the trails, particle of seekers...
-            if (attributes.ProjectileType == ProjectileType.SEEKER_TYPE)
+            if (attributes.ProjectileType == ProjectileType.Seeker)
             {
                 float distNear = 700.0f / Scene.camera.zoom;
 
@@ -349,13 +349,13 @@ namespace FunGame
 
             }
             //update the particle emitter for this projectile
-            else if (attributes.ProjectileType == ProjectileType.ROCKET_TYPE)
+            else if (attributes.ProjectileType == ProjectileType.Rocket)
             {
                 particleEmitter.Update(timeElapsed, tempVector3 -
                     new Vector3(scene.Player.Ship.K.velocity, 0.0f));
             }
 
-            if (attributes.ProjectileType != ProjectileType.BEAM_TYPE)
+            if (attributes.ProjectileType != ProjectileType.Beam)
             {
                 // Goes from 1 at spawn down to 0 at ExpiryTime, e.g. ExpiryTime 2000 and lifeTime
                 // 500 gives 0.75; at 0 or below the projectile is flagged for removal.
@@ -400,7 +400,7 @@ namespace FunGame
             }
 
             //BEAMS ARE NOT UPDATED IN THE NON-BEAM COLLISION 
-            if (attributes.ProjectileType == ProjectileType.BEAM_TYPE ||
+            if (attributes.ProjectileType == ProjectileType.Beam ||
                 attributes.ProjectileType == ProjectileType.NULL_TYPE)
             {
                 return;
@@ -629,7 +629,7 @@ namespace FunGame
                                 attributes.ProjectileType, ownerType, ship.IsInvulnerable);
 
                             if (radiusSplashDamage > 0.0f &&
-                                damageType == DamageType.NORMAL)
+                                damageType == DamageType.Normal)
                             {
                                 // On the circle path, splash uses the base strength; the rect path
                                 // below passes the multiplied value.
@@ -681,7 +681,7 @@ namespace FunGame
                                         attributes.ProjectileType, ownerType, ship.IsInvulnerable);
 
                                     if (radiusSplashDamage > 0.0f &&
-                                        damageType == DamageType.NORMAL)
+                                        damageType == DamageType.Normal)
                                     {
                                         scene.AddSplashDamage(this.K.position,
                                             radiusSplashDamage, tempDamageStrength,
@@ -706,7 +706,7 @@ namespace FunGame
             //the beam is constructed
             if (!loading)
             {
-                if (attributes.ProjectileType == ProjectileType.BEAM_TYPE)
+                if (attributes.ProjectileType == ProjectileType.Beam)
                 {
                     Ship owner = scene.GetShip(parentID);
                     Ship temp = null;
@@ -718,8 +718,8 @@ namespace FunGame
                     // A FRIENDLY or higher damage type turns the beam on its own side (the repair
                     // beams), so enemy repair beams check enemy ships and player repair beams
                     // check friendly ones.
-                    if ((ownerType == EntityType.PLAYER_TYPE && damageType < DamageType.FRIENDLY) ||
-                        (ownerType == EntityType.ENEMY_TYPE && damageType >= DamageType.FRIENDLY))
+                    if ((ownerType == EntityType.PLAYER_TYPE && damageType < DamageType.Healing) ||
+                        (ownerType == EntityType.ENEMY_TYPE && damageType >= DamageType.Healing))
                     {
                         shipList = scene.EnemyShips;
                     }
@@ -767,7 +767,7 @@ namespace FunGame
                     //set the position of the projectile to the owner node's position AND/WITH the
                     //turret's positions offset (if the owner of the beam is a turret that is)
                     Vector2 turretConstructVector;
-                    if (parentAttributes.WeaponType == WeaponType.TURRET_WEAPON)
+                    if (parentAttributes.WeaponType == WeaponType.Turret)
                     {
                         // Turret beams start 50 units times the ship scale along the turret's
                         // facing, plus one frame of the owner's velocity so the beam keeps up with
@@ -831,7 +831,7 @@ namespace FunGame
 
 
                         //add a blooming beam explosion when the beam makes contact with a ship
-                        if (damageType >= DamageType.FRIENDLY)
+                        if (damageType >= DamageType.Healing)
                         {
                             scene.EnemyRepairParticles.AddParticle(new Vector3(collisionPoint, 0.0f),
                                 Vector3.Zero);
@@ -1163,7 +1163,7 @@ namespace FunGame
             {
                 return;
             }
-            if (attributes.ProjectileType != ProjectileType.BEAM_TYPE)
+            if (attributes.ProjectileType != ProjectileType.Beam)
             {
 
                 base.Draw(spriteBatch, camPos);
@@ -1237,7 +1237,7 @@ namespace FunGame
             {
                 // Projectiles without glow also take the beam-style branch, which draws a
                 // stretched sprite with a transparent filter colour.
-                if (attributes.ProjectileType != ProjectileType.BEAM_TYPE && glowAmount > 0.0f)
+                if (attributes.ProjectileType != ProjectileType.Beam && glowAmount > 0.0f)
                 {
                     base.DrawGlow(spriteBatch, camPos);
                 }

@@ -233,6 +233,11 @@ namespace FunGame
             // The trigger system is given this manager's game and player data objects. Replacing
             // LocalGameData or LocalPlayerData later does not rewire it.
             triggerSystem = new TriggerSystem(localGameData, localPlayerData);
+            NetworkSession.InviteAccepted += delegate(object sender, InviteAcceptedEventArgs e)
+            {
+                SavedArgs = e;
+                JoinedGameInProgress = true;
+            };
         }
 
         public void AddMainMenuScreen(object sender, PlayerIndexEventArgs args)
@@ -276,6 +281,11 @@ namespace FunGame
             LoadingScreen.Load(this, true, null, true, new ContentScreen(), lf);
             glowComponent = new GlowComponent(Game);
             glowComponent.DrawOrder = 100;
+            Game.Components.Add(glowComponent);
+            trialMessageComponent = new TrialMessageComponent(Game);
+            trialMessageComponent.ScreenManager = this;
+            trialMessageComponent.DrawOrder = 101;
+            Game.Components.Add(trialMessageComponent);
 
             Game.Components.Add(audioManager);
             Game.Components.Add(vibrationManager);
@@ -560,6 +570,7 @@ namespace FunGame
                     // A pending invite is accepted only after player data has been loaded from the
                     // chosen device.
                     NetworkSessionComponent.InviteAccepted(this, SavedArgs);
+                    JoinedGameInProgress = false;
                 }
             }
 
@@ -723,6 +734,16 @@ namespace FunGame
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
+            // The screens' glow goes into the glow component's blur target first, before the
+            // scene itself is drawn.
+            GraphicsDevice.SetRenderTarget(0, glowComponent.ResolveBlurTarget);
+            GraphicsDevice.Clear(Color.Black);
+            foreach (GameScreen screen in screens)
+            {
+                screen.DrawGlow(gameTime);
+            }
+            GraphicsDevice.SetRenderTarget(0, null);
+
             // Clears to transparent black, so screens draw over an empty target each frame.
             GraphicsDevice.Clear(ClearOptions.Target, Color.TransparentBlack, 1.0f, 0);
 

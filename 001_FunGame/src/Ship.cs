@@ -549,7 +549,7 @@ namespace FunGame
             {
                 float scaleFactor = 0.5f;
 
-                if (Attributes.SizeType == ShipSizeType.Tiny)
+                if (Attributes.SizeType == ShipSizeType.Small)
                     scaleFactor = 0.875f;
                 if (Attributes.SizeType == ShipSizeType.Medium)
                     scaleFactor = 0.875f;
@@ -600,20 +600,20 @@ namespace FunGame
         /// </summary>
         private void PopulateMembersFromAttributes()
         {
-            invulnTexture1 = ProjectileTextures.GetTexture(@"Images\\invulnerability1");
-            invulnTexture2 = ProjectileTextures.GetTexture(@"Images\\invulnerability2");
-            shieldTexture = ProjectileTextures.GetTexture(@"Images\\shield");
-            squadLeaderTexture = ProjectileTextures.GetTexture(@"Images\\squadLeaderAura");
+            invulnTexture1 = ProjectileTextures.GetTexture("Images\\invulnerability1");
+            invulnTexture2 = ProjectileTextures.GetTexture("Images\\invulnerability2");
+            shieldTexture = ProjectileTextures.GetTexture("Images\\shield");
+            squadLeaderTexture = ProjectileTextures.GetTexture("Images\\squadLeaderAura");
 
             for (int i = 0; i < Attributes.NumEngines; i++)
             {
-                if (type == EntityType.FRIENDLY_TYPE)
+                if (type == EntityType.PLAYER_TYPE)
                 {
-                    engines[i].LoadContent(ProjectileTextures.GetTexture(@"Images\\engine"));
+                    engines[i].LoadContent(ProjectileTextures.GetTexture("Images\\engine"));
                 }
                 else
                 {
-                    engines[i].LoadContent(ProjectileTextures.GetTexture(@"Images\\engineEnemy"));
+                    engines[i].LoadContent(ProjectileTextures.GetTexture("Images\\engineEnemy"));
                 }
                 engines[i].LayerDepth = layerDepth - 0.01f;
 
@@ -891,7 +891,7 @@ namespace FunGame
                 if (parentScene.NetworkSession != null)
                 {
                     if (networkId == parentScene.LocalPlayerData.LeaderID &&
-                        (gameMode == GameMode.Coop || gameMode == GameMode.Survival || gameMode == GameMode.Intercept))
+                        (gameMode == GameMode.Assault || gameMode == GameMode.Survival || gameMode == GameMode.Intercept))
                     {
                         IsSquadLeader = true;
                     }
@@ -977,7 +977,7 @@ namespace FunGame
                 {
                     if (accelerating)
                     {
-                        if (type == EntityType.FRIENDLY_TYPE)
+                        if (type == EntityType.PLAYER_TYPE)
                         {
                             parentScene.EngineTrailParticles.AddParticle(new Vector3(engines[i].K.position, 0), new Vector3(-K.acceleration * 100f, 0));
                             if (ZoomedIn)
@@ -1255,7 +1255,7 @@ namespace FunGame
                                 // Mines lose their own thrust, so they just drift. Other
                                 // projectiles keep their thrust strength, turned to point along
                                 // the new direction.
-                                if (projectile.Attributes.ProjectileType != ProjectileType.Mine)
+                                if (projectile.Attributes.ProjectileType != ProjectileType.Bomb)
                                 {
                                     projectile.CurrentSteering.linear = projectile.K.velocity;
                                     projectile.CurrentSteering.linear.Normalize();
@@ -1578,7 +1578,7 @@ namespace FunGame
                 }
 
                 // Worthless tiny ships still drop an orb in story mode
-                if (Attributes.ShipValue == 0f && type == EntityType.ENEMY_TYPE && Attributes.SizeType == ShipSizeType.Tiny &&
+                if (Attributes.ShipValue == 0f && type == EntityType.ENEMY_TYPE && Attributes.SizeType == ShipSizeType.Small &&
                     parentScene.LocalGameData.GameMode == GameMode.Story && parentScene.OrbPool.AvailableCount > 0)
                 {
                     MoneyOrb orb = parentScene.AddMoneyOrb(0);
@@ -1678,33 +1678,33 @@ namespace FunGame
 
         public void ProcessLocalCollision(float damage, DamageType damageType, bool hasEmpEffect)
         {
-            if (damageType == DamageType.HullDamage)
+            if (damageType == DamageType.Normal)
             {
                 TakeDamage(damage, hasEmpEffect);
             }
-            else if (damageType == DamageType.HullAndShieldHeal)
+            else if (damageType == DamageType.Healing)
             {
                 RecieveHeal(damage);
             }
-            else if (damageType == DamageType.ArmorHeal)
+            else if (damageType == DamageType.HealArmor)
             {
                 RecieveArmorHeal(damage);
             }
-            else if (damageType == DamageType.ShieldHeal)
+            else if (damageType == DamageType.HealShield)
             {
                 RecieveShieldHeal(damage);
             }
-            else if (damageType == DamageType.ShieldDamage)
+            else if (damageType == DamageType.Shield)
             {
                 TakeShieldDamage(damage, hasEmpEffect);
             }
-            else if (damageType == DamageType.ArmorHeal)
+            else if (damageType == DamageType.HealArmor)
             {
                 RecieveArmorHeal(damage);
             }
         }
 
-        public void ProcessCollision(float damage, DamageType damageType, ProjectileType projType, NetworkEntityType ownerNetType, int AttackerNetworkId, bool hasEmpEffect, bool isSeperateThread)
+        public void ProcessCollision(float damage, DamageType damageType, ProjectileType projType, NetworkEntityType ownerNetType, int AttackerNetworkId, bool hasEmpEffect = false, bool isSeperateThread = false)
         {
             // Offline, every hit applies locally. Online, a hit applies only when a local player
             // is involved, or when the host settles hits between player-base, enemy and
@@ -1902,11 +1902,11 @@ namespace FunGame
                 {
                     currentEmpEffectTime = 1500;
                 }
-                if (Attributes.SizeType == ShipSizeType.Huge || Attributes.SizeType == ShipSizeType.Massive)
+                if (Attributes.SizeType == ShipSizeType.ExtraLarge)
                 {
                     currentEmpEffectTime = 1000;
                 }
-                if (type == EntityType.FRIENDLY_TYPE)
+                if (type == EntityType.PLAYER_TYPE)
                 {
                     currentEmpEffectTime = 1000;
                     if (parentScene != null && parentScene.LocalGameData.GameMode == GameMode.Deathmatch)
@@ -2007,7 +2007,7 @@ namespace FunGame
                     foreach (PowerOrb po in this.InstalledPowerOrbs)
                     {
                         int addcol = (int)po.Attributes.Level;
-                        if (po.Attributes.Type == PowerOrbTypes.COLOR_BOOST)
+                        if (po.Attributes.Type == PowerOrbTypes.Pearl)
                         {
                             source += new Vector4(.35f, .35f, 1f, 1f) * addcol;
                         }
@@ -2173,7 +2173,7 @@ namespace FunGame
             // Send the orientation for this ship turret
             HalfVector2 vec3 = new HalfVector2(new Vector2(orient, turrets[0].K.orientation));
 
-            writer.Write((byte)NetworkPacketType.PlayerPositionPacket);
+            writer.Write((byte)PacketType.PlayerShipPacket);
             writer.Write((float)gameTime.TotalGameTime.TotalSeconds);
             writer.Write(energy);
             writer.Write(vec0.PackedValue);

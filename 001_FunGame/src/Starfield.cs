@@ -71,6 +71,7 @@ namespace FunGame
         private readonly Vector4 color1;
         private readonly Vector4 color2;
         private readonly ContentManager contentManager;
+        private readonly GraphicsDevice graphicsDevice;
         private SpriteBatch spriteBatch;
         /// <summary>
         /// Layer 2 has size 0, so its stars are drawn but are invisible.

@@ -124,25 +124,25 @@ namespace FunGame
             // The camera views rotate a fixed offset by 0.5235988 rad, which is pi/6 (30 degrees),
             // and then hand the camera a zoom, a duration and a speed.
             Vector2 res = new Vector2(25000, 15000);
-            Scene.camera.SetView(res.Rotate(.5235988f), .04f, 2, 400);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .04f, 2, 400);
         }
 
         public void EndLevel2Camera(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(2000, 0);
-            Scene.camera.SetView(res.Rotate(.5235988f), .04f, 4, 400);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .04f, 4, 400);
         }
 
         public void EndLevel8Camera(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(-25000, 9500);
-            Scene.camera.SetView(res.Rotate(.5235988f), .022f, 15, 400);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .022f, 15, 400);
         }
 
         public void Level5Camera(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(-50000, -25000);
-            Scene.camera.SetView(res.Rotate(.5235988f), .06f, .2, 600);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .06f, .2, 600);
         }
 
         public void AbaddonBeginFire(AbaddonTriggerArgs args)
@@ -174,25 +174,25 @@ namespace FunGame
         public void Level6Camera(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(0, 0);
-            Scene.camera.SetView(res.Rotate(.5235988f), .06f, 3, 600);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .06f, 3, 600);
         }
 
         public void Level7Camera(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(0, 60000);
-            Scene.camera.SetView(res.Rotate(.5235988f), .06f, 1, 600);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .06f, 1, 600);
         }
 
         public void Level7CameraEscape(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(0, 0);
-            Scene.camera.SetView(res.Rotate(.5235988f), .12f, 1, 800);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .12f, 1, 800);
         }
 
         public void Level6Camera2(AbaddonTriggerArgs args)
         {
             Vector2 res = new Vector2(-15000, -10000);
-            Scene.camera.SetView(res.Rotate(.5235988f), .06f, 3, 600);
+            Scene.camera.SetView(Extensions.Rotate(res, .5235988f), .06f, 3, 600);
         }
 
         public void AbaddonCamera(AbaddonTriggerArgs args)

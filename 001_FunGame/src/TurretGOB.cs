@@ -28,7 +28,7 @@ namespace FunGame
 
             // This relies on the enum order, treating HealFriendly and every value after it as
             // healing damage types.
-            if (enemyTurret.Attributes.DamageType >= SharedContent.DamageType.HealFriendly)
+            if (enemyTurret.Attributes.DamageType >= SharedContent.DamageType.Healing)
             {
                 theShips = scene.EnemyShips;
 
@@ -115,7 +115,7 @@ namespace FunGame
 
             List<Ship> theShips;
 
-            if (enemyTurret.Attributes.DamageType >= SharedContent.DamageType.HealFriendly)
+            if (enemyTurret.Attributes.DamageType >= SharedContent.DamageType.Healing)
             {
                 theShips = scene.EnemyShips;
 

@@ -32,6 +32,7 @@ namespace FunGame
 
         private const float MAXSTRENGTH = 5f;
         private const float maxWarpBubbles = 2f;
+        private GraphicsDevice GraphicsDevice;
         private SpriteBatch sBatch;
         private ContentManager content;
         private Effect warpEffect;
@@ -84,7 +85,7 @@ namespace FunGame
             displacementBuffer = new RenderTarget2D(this.GraphicsDevice,
                 GraphicsDevice.PresentationParameters.BackBufferWidth / 2,
                 GraphicsDevice.PresentationParameters.BackBufferHeight / 2, 
-                1, SurfaceFormat.Color);
+                false, SurfaceFormat.Color, DepthFormat.None);
 
             inputTexture = new ResolveTexture2D(this.GraphicsDevice,
                 GraphicsDevice.PresentationParameters.BackBufferWidth,

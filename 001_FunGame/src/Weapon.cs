@@ -275,7 +275,7 @@ namespace FunGame
                 newShot.LoadContent(Attributes.ProjectileFileName);
                 newShot.AddMultiplier(Attributes.DamageMultiplier*owner.DamageAmplifier);
                 newShot.DamageType = Attributes.DamageType;
-                if (newShot.DamageType >= SharedContent.DamageType.Gauss0)
+                if (newShot.DamageType >= SharedContent.DamageType.Energy)
                     newShot.Color = Color.Purple;
                 newShot.HasEmpEffect = owner.HasEmpWeapons;
                 if (newShot.Attributes.Name == "Mega Seeker")
@@ -339,14 +339,14 @@ namespace FunGame
                     layerVolume = 0.5f;
                 }
                 float muzzleFlashScale = 1;
-                if (Attributes.ProjectileType == SharedContent.ProjectileType.Missile)
+                if (Attributes.ProjectileType == SharedContent.ProjectileType.Rocket)
                 {
                     muzzleFlashScale = 3;
                 }
 
                 // Muzzle flashes are skipped when the game runs slowly, unless the owner is larger
                 // than Medium.
-                if (owner.Attributes.SizeType > SharedContent.SizeType.Medium || (!scene.GameTime.IsRunningSlowly))
+                if (owner.Attributes.SizeType > SharedContent.ShipSizeType.Medium || (!scene.GameTime.IsRunningSlowly))
                 {
 
                     if (!Attributes.ProjectileFileName.Contains("Fire"))
@@ -364,7 +364,7 @@ namespace FunGame
                     }
                 }
 
-                if (Attributes.ProjectileType == SharedContent.ProjectileType.Bullet)
+                if (Attributes.ProjectileType == SharedContent.ProjectileType.Laser)
                 {
                     if (Attributes.ProjectileFileName.Contains("Rail"))
                     {
@@ -402,7 +402,7 @@ namespace FunGame
                     }
                 }
 
-                if (Attributes.ProjectileType == SharedContent.ProjectileType.Missile)
+                if (Attributes.ProjectileType == SharedContent.ProjectileType.Rocket)
                 {
                     if (owner.Type == EntityType.ENEMY_TYPE)
                     {
@@ -463,7 +463,7 @@ namespace FunGame
                     beam.K.orientation = aimAngle;
                     beam.HasEmpEffect = owner.HasEmpWeapons;
                     beam.DamageType = Attributes.DamageType;
-                    if (beam.DamageType >= SharedContent.DamageType.Gauss0)
+                    if (beam.DamageType >= SharedContent.DamageType.Energy)
                         beam.Color = Color.Purple;
                     if (beamSoundEffectIndex < 0)
                     {

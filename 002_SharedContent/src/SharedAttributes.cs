@@ -17,7 +17,10 @@ namespace SharedContent
         Bomb,
         Beam,
         Seeker,
-        ShockWave
+        ShockWave,
+        NULL_TYPE,
+        CloudOfDeath,
+        WallOfDeath
     }
 
     public enum DamageType

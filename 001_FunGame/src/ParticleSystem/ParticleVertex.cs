@@ -29,12 +29,12 @@ namespace FunGame.ParticleSystem
 
         public static readonly VertexElement[] VertexElements =
         {
-            new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-            new VertexElement(0, sizeof(float) * 3, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
-            new VertexElement(0, sizeof(float) * 6, VertexElementFormat.Color, VertexElementMethod.Default, VertexElementUsage.Color, 0),
-            new VertexElement(0, sizeof(float) * 7, VertexElementFormat.Single, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
-            new VertexElement(0, sizeof(float) * 7 + sizeof(byte) * 4, VertexElementFormat.Color, VertexElementMethod.Default, VertexElementUsage.Color, 1),
-            new VertexElement(0, sizeof(float) * 7 + sizeof(byte) * 8, VertexElementFormat.Color, VertexElementMethod.Default, VertexElementUsage.Color, 2)
+            new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+            new VertexElement(sizeof(float) * 3, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+            new VertexElement(sizeof(float) * 6, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+            new VertexElement(sizeof(float) * 7, VertexElementFormat.Single, VertexElementUsage.TextureCoordinate, 0),
+            new VertexElement(sizeof(float) * 7 + sizeof(byte) * 4, VertexElementFormat.Color, VertexElementUsage.Color, 1),
+            new VertexElement(sizeof(float) * 7 + sizeof(byte) * 8, VertexElementFormat.Color, VertexElementUsage.Color, 2)
         };
     }
 }
