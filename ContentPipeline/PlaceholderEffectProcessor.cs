@@ -11,7 +11,7 @@ namespace ContentPipeline
     /// <summary>
     /// MonoGame cannot compile .fx files here, so this builds an OpenGL MGFX effect by hand: the
     /// parameters and techniques the .fx declares, each pass one pixel shader that passes the
-    /// sprite texture through (SpriteBatch's vertex shader stays bound).
+    /// texture its sampler reads through (SpriteBatch's vertex shader stays bound).
     /// </summary>
     [ContentProcessor(DisplayName = "Placeholder Effect")]
     public class PlaceholderEffectProcessor : ContentProcessor<EffectContent, CompiledEffectContent>
@@ -28,6 +28,14 @@ namespace ContentPipeline
             // The sampler needs a texture parameter; SpriteBatch binds its own texture after Apply.
             parameters.Add(("texture", "Texture", 0));
             var techniques = Regex.Matches(code, @"technique\s+(\w+)\s*\{\s*pass\s+(\w+)").Select(m => (m.Groups[1].Value, m.Groups[2].Value)).ToList();
+            // A sampler register above s0 holds a texture the game binds itself (GraphicsDevice.Textures[n]).
+            // EffectPass.Apply sets every effect sampler's slot to its texture parameter, so that sampler
+            // takes its unit from the shader instead and the effect lists none.
+            var sampler = Regex.Match(code, @"tex2D\((\w+)").Groups[1].Value;
+            var register = Regex.Match(code, @"sampler\s+" + sampler + @"\s*:\s*register\(s(\d+)\)");
+            int slot = register.Success ? int.Parse(register.Groups[1].Value) : 0;
+            var source = slot == 0 ? Glsl : "#extension GL_ARB_shading_language_420pack : require\n" +
+                Glsl.Replace("uniform sampler2D ps_s0", "layout(binding = " + slot + ") uniform sampler2D ps_s" + slot).Replace("(ps_s0", "(ps_s" + slot);
 
             var body = new MemoryStream();
             var w = new BinaryWriter(body);
@@ -36,13 +44,16 @@ namespace ContentPipeline
             w.Write(false);
             w.Write(Path.GetFileName(input.Identity.SourceFilename ?? ""));
             w.Write("PassThrough");
-            var glsl = Encoding.ASCII.GetBytes(Glsl);
+            var glsl = Encoding.ASCII.GetBytes(source);
             w.Write(glsl.Length);
             w.Write(glsl);
-            w.Write((byte)1);                             // sampler: 2D, texture slot 0, sampler slot 0, no state
-            w.Write(new byte[] { 0, 0, 0, 0 });
-            w.Write("ps_s0");
-            w.Write((byte)(parameters.Count - 1));
+            w.Write((byte)(slot == 0 ? 1 : 0));
+            if (slot == 0)
+            {
+                w.Write(new byte[] { 0, 0, 0, 0 });      // sampler: 2D, texture slot 0, sampler slot 0, no state
+                w.Write("ps_s0");
+                w.Write((byte)(parameters.Count - 1));
+            }
             w.Write((byte)0);                             // constant buffers used
             w.Write((byte)0);                             // vertex attributes
             w.Write(parameters.Count);

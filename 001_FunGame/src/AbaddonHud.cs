@@ -158,7 +158,7 @@ namespace FunGame
         Vector2 notificationsPosition = new Vector2();
         Vector2 notificationsDelta = new Vector2();
         Vector2 notificationsOrigin = new Vector2();
-        string untilString;
+        string untilString = "";
 
         Vector2 radarClamp = new Vector2(172, 167);
         Vector2 radarClampMin;

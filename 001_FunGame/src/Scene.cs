@@ -22,14 +22,13 @@ namespace FunGame
         public static ContentManager content;
         public static ParticleSystem.ParticleSystem rocketTrailParticles;
 
-        ScreenManager screenManager;
         PacketWriter packetWriter = new PacketWriter();
         PacketReader packetReader = new PacketReader();
         CameraController cameraController;
         Communications communications;
         WarpPostProcessComponent warpComponent;
         Pool<AnimatedSprite> spritePool = new Pool<AnimatedSprite>(256);
-        Pool<Formation> formationPool = new Pool<Formation>(128);
+        Pool<Formation> formationPool = new Pool<Formation>(252);
         Pool<DebrisTrail> debrisPool = new Pool<DebrisTrail>(64);
         bool wasHost;
         bool wasDocked;
@@ -97,7 +96,6 @@ namespace FunGame
         {
             Scene.content = content;
             camera = new Camera();
-            this.screenManager = screenManager;
             NetworkSession = networkSession;
             Game = screenManager.Game;
             LocalGameData = screenManager.LocalGameData;

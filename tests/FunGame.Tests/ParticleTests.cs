@@ -39,6 +39,7 @@ namespace FunGame.Tests
         public void ShockwaveGrowsToItsLimitAndDamagesWhatItReachesOnce()
         {
             AbaddonContent.shock1 = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
+            GC.SuppressFinalize(AbaddonContent.shock1);
             var scene = (Scene)RuntimeHelpers.GetUninitializedObject(typeof(Scene));
             scene.EnemyShips = new List<Ship>();
             scene.Player = (Player)RuntimeHelpers.GetUninitializedObject(typeof(Player));

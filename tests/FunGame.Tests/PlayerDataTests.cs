@@ -28,6 +28,8 @@ namespace FunGame.Tests
         public static ScreenManager Manager()
         {
             var sm = (ScreenManager)RuntimeHelpers.GetUninitializedObject(typeof(ScreenManager));
+            // Never initialised, so never finalised either (its Dispose would unload nothing).
+            GC.SuppressFinalize(sm);
             typeof(GameComponent).GetProperty("Game").SetValue(sm, game);
             void Set(string field, object value) => typeof(ScreenManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sm, value);
             var chars = Enumerable.Range(32, 95).Select(c => (char)c).ToList();
@@ -35,7 +37,9 @@ namespace FunGame.Tests
             Set("smallFont", new SpriteFont(null, glyphs, glyphs, chars, 10, 0, chars.Select(c => new Vector3(0, 8, 0)).ToList(), '?'));
             Set("localPlayerData", new PlayerData());
             Set("localGameData", new GameData());
-            Set("audioManager", RuntimeHelpers.GetUninitializedObject(typeof(AudioManager)));
+            object audio = RuntimeHelpers.GetUninitializedObject(typeof(AudioManager));
+            GC.SuppressFinalize(audio);
+            Set("audioManager", audio);
             Set("triggerSystem", new TriggerSystem(sm.LocalGameData, sm.LocalPlayerData));
             sm.IsTrialMode = Guide.IsTrialMode;
             return sm;
