@@ -8,7 +8,7 @@ namespace FunGame
 	/// Shared textures for controller prompts and a few effects, held in static fields for the
 	/// whole game.
 	/// </summary>
-	public static class ControllerButtonTextures
+	public static partial class AbaddonContent
 	{
 		public static Texture2D
 			abaddon,
@@ -57,7 +57,7 @@ namespace FunGame
 				Y = content.Load<Texture2D>("Images/ButtonImages/xboxControllerButtonY");
 				LeftShoulder = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftShoulder");
 				// RightShoulder is assigned the same asset path as LeftShoulder.
-				RightShoulder = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftShoulder");
+				RightShoulder = content.Load<Texture2D>("Images/ButtonImages/xboxControllerRightShoulder");
 				LeftTrigger = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftTrigger");
 				RightTrigger = content.Load<Texture2D>("Images/ButtonImages/xboxControllerRightTrigger");
 				LeftThumbStick = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftThumbStickBig");
