@@ -127,9 +127,9 @@ namespace FunGame
             }
             
             
-            // The list is not rebuilt while a campaign load is pending, because the save data may
-            // be incomplete.
-            if (!ScreenManager.CampaignLoadRequest) {
+            // The list is not rebuilt while a campaign load is pending or its popup is on top,
+            // because the save data may be incomplete.
+            if (!ScreenManager.CampaignLoadRequest && !otherScreenHasFocus) {
                 if (!loaded) {
                     MenuEntries.Clear();
                     loadedGameSlots.Clear();

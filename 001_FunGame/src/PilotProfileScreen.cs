@@ -244,6 +244,8 @@ namespace FunGame {
 
         protected virtual void OnCancel(PlayerIndex playerIndex) {
             ExitScreen();
+            // Orb changes made here are saved on leaving.
+            ScreenManager.GameSaveRequested |= playerData.NeedsToBeSaved;
         }
         protected void OnCancel(object sender, PlayerIndexEventArgs e) {
         }

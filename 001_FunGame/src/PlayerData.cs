@@ -41,7 +41,7 @@ namespace FunGame
         public bool ControllerRumble = true;
         public float CurrentMusicVolume = 0.55f;
         public float CurrentSoundVolume = 0.75f;
-        public MovementType MoveType = MovementType.Independent;
+        public MovementType MoveType = MovementType.PointAndThrust;
 
         public bool NeedsToBeLoaded;
         public bool NeedsToBeSaved;
@@ -385,6 +385,10 @@ namespace FunGame
                         RecentCashInjections = reader.ReadInt32();
                         ReadProfile(reader, screenManager.Game.Content);
                     }
+                    // The loaded options apply at once, not only when the options screen opens.
+                    screenManager.AudioManager.MusicVolume = CurrentMusicVolume;
+                    screenManager.AudioManager.SoundVolume = CurrentSoundVolume;
+                    XInputHelper.XGamePad.CurrentStatus.CurrentMovementType = MoveType;
                 }
                 return null;
             }

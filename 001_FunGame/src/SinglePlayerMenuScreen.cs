@@ -163,7 +163,7 @@ namespace FunGame
 				if (mode == GameMode.Assault)
 					modeTimeString = "Quickest Assault: ";
 
-				string longest_time = modeTimeString + ScreenManager.LocalPlayerData.BestScoreString(mode, true);
+				string longest_time = modeTimeString + ScreenManager.LocalPlayerData.BestScoreString(mode, false);
 
 				Vector2 adjust = Vector2.Zero;
 
