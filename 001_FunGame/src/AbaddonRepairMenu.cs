@@ -43,7 +43,7 @@ namespace FunGame
         int CurrentGuardianTime;
 
         public AbaddonRepairMenu(int index, GameScreen screen, Scene gameScene)
-            : base(index, screen, "Abaddon")
+            : base(index, screen, "AbaddonRepair")
         {
             this.gameScene = gameScene;
             buyBorder = new TabMenuPicture(new Vector2(560f, 412f), 0, screen);

@@ -90,6 +90,10 @@ namespace FunGame
             abilityMenu2.Position = ScreenManager.centerOfScreen - new Vector2(380f, 200f);
             guiItems.Add(abilityMenu2);
 
+            orbMenu = new OrbInventoryMenu(true, 6, this);
+            orbMenu.Position = ScreenManager.centerOfScreen - new Vector2(380f, 200f);
+            guiItems.Add(orbMenu);
+
             // The tab order in tabMenuEntries decides which menu each tab index shows. The ids 1
             // to 5 passed to the buy menus follow the tabs after STATUS.
             statusEntry = new MenuEntry("STATUS");

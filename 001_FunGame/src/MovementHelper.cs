@@ -30,6 +30,7 @@ namespace FunGame
             if (ship.Disabled) return;
 
             Vector2 difference = ship.K.position - entity.K.position;
+            if (difference == Vector2.Zero) difference = AngleHelper.ToVector(ship.K.orientation);
             Vector2 linear = difference;
             linear.Normalize();
             linear = linear * ship.Speed;

@@ -70,6 +70,12 @@ namespace FunGame
             CurrentShipAttributes = FromList(BuyLists.ShipList, CurrentShipAttributes.Name, CurrentShipAttributes);
             ForwardGunAttributes = FromList(BuyLists.FixedGunList, ForwardGunAttributes.Name, ForwardGunAttributes);
             TurretAttributes = FromList(BuyLists.TurretList, TurretAttributes.Name, TurretAttributes);
+            // From level 2 the story has the pilot use Recall and Invulnerability
+            // (TriggerSystem.TriggerAbility), before the ability shops open.
+            if (level >= 2 && Ability1 == AbilityType.None)
+                Ability1 = AbilityType.Recall;
+            if (level >= 2 && Ability2 == AbilityType.None)
+                Ability2 = AbilityType.Invulnerability;
         }
 
         // An item the level does not sell (or none equipped, a null name) stays as it is.

@@ -146,10 +146,10 @@ namespace FunGame
 
         public void LoadContent()
         {
+            ActiveBG.LoadContent(content, this);
             Spawner.LoadContent(content);
             MainHud.LoadContent(content);
             communications.LoadContent(content);
-            ActiveBG.LoadContent(content, this);
             ParticleSystemList.LoadContent();
             warpComponent.LoadContent();
         }

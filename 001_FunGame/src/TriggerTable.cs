@@ -19,7 +19,7 @@ namespace FunGame
             // Level 1: the first wave starts on undocking; a wave is gone when its window closes
             // and its ships are dead. Then the first dock and its purchases, the repair, warp-out.
             "Level0_CameraArrive_1|||SetConversation|Level0_1",
-            "Level0_CameraArrive_2|Level0_CameraArrive_1+1||SetConversation|Level0_1_1",
+            "Level0_CameraArrive_2|Level0_CameraArrive_1+1||SetConversation SetShipUndock|Level0_1_1",
             "FirstUndock|Level0_CameraArrive_2+1||SetConversation StartSpawning|Level0_2|20000",
             "Level0_TickMarks1|FirstUndock+1||SetConversation StartSpawning|Level0_3|20000",
             "Level0_TickMarks2|Level0_TickMarks1+10",
@@ -47,7 +47,7 @@ namespace FunGame
             "WarpOut|LastConvoEnd+1||AbaddonWarpOut",
             // Level 2: abilities on the way to the station, the station, the alien.
             "Level1_CameraArrive_1|||SetConversation|Level1_1",
-            "Level1_CameraArrive_2|Level1_CameraArrive_1+1||SetConversation|Level1_2",
+            "Level1_CameraArrive_2|Level1_CameraArrive_1+1||SetConversation SetShipUndock|Level1_2",
             "Level1_Convo2|Level1_CameraArrive_2+20||SetConversation|Level1_3",
             "Recall|Level1_Convo2|E",
             "Level1_Convo3|Recall+5||SetConversation|Level1_4",
@@ -68,14 +68,14 @@ namespace FunGame
             "DockSuccess|FinalDock||AbaddonWarpOut",
             // Level 3: the journey to the gate.
             "Level2_CameraArrive_1|||SetConversation|Level2_1",
-            "Level2_CameraArrive_2|Level2_CameraArrive_1+1||SetConversation|Level2_2",
+            "Level2_CameraArrive_2|Level2_CameraArrive_1+1||SetConversation SetShipUndock|Level2_2",
             "Level2_CameraArrive_3|Level2_CameraArrive_2+30||SetConversation|Level2_3",
             "Level2_Halfway|Level2_CameraArrive_3||SetConversation|Level2_3_1",
             "GateArrive|Level2_CameraArrive_3||SetConversation|Level2_4",
             "GateArrive2|GateArrive+2||SetConversation|Level2_5",
             "Level2_End|GateArrive2||AbaddonWarpOut",
             // Level 4: three spawn waves.
-            "Level3_CameraArrive_1|||SetConversation|Level3_1",
+            "Level3_CameraArrive_1|||SetConversation SetShipUndock|Level3_1",
             "Level3_Spawn1|Level3_CameraArrive_1+20||SetConversation StartSpawning|Level3_S1|30000",
             "Level3_Spawn2|Level3_Spawn1+60||SetConversation StartSpawning|Level3_S2|30000",
             "Level3_Spawn3|Level3_Spawn2+60||SetConversation StartSpawning|Level3_S3|30000",
@@ -83,21 +83,21 @@ namespace FunGame
             "Level3_EndConvo|Level3_EndSpawn||SetConversation|Level3_2",
             "Level3_Dock|Level3_EndConvo||AbaddonWarpOut",
             // Level 5: the heavy ship that must be crippled.
-            "Level4_CameraArrive_1|||SetConversation|Level4_1",
+            "Level4_CameraArrive_1|||SetConversation SetShipUndock|Level4_1",
             "Level4_CameraArrive_2|Level4_CameraArrive_1+1||Level5Camera",
             "Level4_CameraArrive_3|Level4_CameraArrive_2+1||SetConversation|Level4_2",
             "Level4_EnemyDamaged|Level4_CameraArrive_3||SetConversation|Level4_3",
             "Level4_EnemyDamaged2|Level4_EnemyDamaged+2",
             "Level4_End|Level4_EnemyDamaged2||AbaddonWarpOut",
             // Level 6: hold the allied station until the commander arrives.
-            "Level5_CameraArrive_1|||SetConversation SetStoryModeTime Level6Camera|Level5_1|415",
+            "Level5_CameraArrive_1|||SetConversation SetStoryModeTime Level6Camera SetShipUndock|Level5_1|415",
             "Level5_CameraArrive_2|Level5_CameraArrive_1+1||SetConversation|Level5_1_2",
             "Level5_EnemiesDestroyed|Level5_CameraArrive_2||SetConversation|Level5_2",
             "Level5_CommanderWarpIn|Level5_CameraArrive_2||Level6Camera2",
             "Level5_CommanderWarpIn2|Level5_CommanderWarpIn+1||SetConversation|Level5_3",
             "Level5_End|Level5_CommanderWarpIn2,Level5_EnemiesDestroyed||AbaddonWarpOut",
             // Level 7: three capital ships escaping through warp fail the level (IsLevelFail).
-            "Level6_CameraArrive_1|||SetConversation SetStoryModeTime Level7Camera|Level6_1|360",
+            "Level6_CameraArrive_1|||SetConversation SetStoryModeTime Level7Camera SetShipUndock|Level6_1|360",
             "Level6_CameraArrive_2|Level6_CameraArrive_1+1||SetConversation AbaddonCamera|Level6_2",
             "Level6_Escape1|Level6_CameraArrive_1,!Level6_End|E|SetConversation Level7CameraEscape|Level6_Escape1",
             "Level6_Escape2|Level6_Escape1+1,!Level6_End|E|SetConversation Level7CameraEscape|Level6_Escape2",
@@ -107,7 +107,7 @@ namespace FunGame
             "Level6_End|Level6_EnemiesDestroyed||AbaddonWarpOut",
             // Level 8: the station, the Aurin bomb, the alien; its destruction wins (IsLevelSuccess).
             "Level7_CameraArrive_1|||SetConversation|Level7_1",
-            "Level7_CameraArrive_2|Level7_CameraArrive_1+1||SetConversation|Level7_1_2",
+            "Level7_CameraArrive_2|Level7_CameraArrive_1+1||SetConversation SetShipUndock|Level7_1_2",
             "StationDestroyed8|Level7_CameraArrive_2||SetConversation ExplodeAurin|Level7_2",
             "AurinDestroyed1|StationDestroyed8+1||SetConversation|Level7_3",
             "AurinDestroyed2|AurinDestroyed1+2||EndLevel8Camera",
