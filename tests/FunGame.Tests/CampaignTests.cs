@@ -23,6 +23,14 @@ namespace FunGame.Tests
         }
 
         [Fact]
+        public void NoShipJoinsTheFirstWaveOfLevelOneAfterItsWindow()
+        {
+            GameRun run = GameRun.Played.Value;
+            Assert.True(run.WaveWatched && run.ShipsAtClose > 0);
+            Assert.Equal(run.ShipsAtClose, run.MostShipsAfter);
+        }
+
+        [Fact]
         public void TheFirstMissionLaunchesTheDockedShipAfterItsOpeningTalk()
         {
             var shown = new List<string>();
