@@ -78,11 +78,15 @@ namespace FunGame
                 Ability2 = AbilityType.Invulnerability;
         }
 
-        // An item the level does not sell (or none equipped, a null name) stays as it is.
+        // An item the level does not sell gives way to the first one it does, since the shop menus
+        // look the equipped item up in the level's list (level 3 sells lasers only); none equipped
+        // (a null name) stays as it is.
         static T FromList<T>(Dictionary<string, T> list, string name, T current)
         {
             T found;
-            return name != null && list.TryGetValue(name, out found) ? found : current;
+            if (name == null || list.Count == 0)
+                return current;
+            return list.TryGetValue(name, out found) ? found : list.Values.First();
         }
 
         #region Rank and records

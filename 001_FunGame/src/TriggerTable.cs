@@ -75,7 +75,7 @@ namespace FunGame
             "GateArrive2|GateArrive+2||SetConversation|Level2_5",
             "Level2_End|GateArrive2||AbaddonWarpOut",
             // Level 4: three spawn waves.
-            "Level3_CameraArrive_1|||SetConversation SetShipUndock|Level3_1",
+            "Level3_CameraArrive_1|||SetConversation SetShipUndock SetStoryModeTime|Level3_1|360",
             "Level3_Spawn1|Level3_CameraArrive_1+20||SetConversation StartSpawning|Level3_S1|30000",
             "Level3_Spawn2|Level3_Spawn1+60||SetConversation StartSpawning|Level3_S2|30000",
             "Level3_Spawn3|Level3_Spawn2+60||SetConversation StartSpawning|Level3_S3|30000",

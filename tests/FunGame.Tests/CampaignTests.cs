@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using SharedContent;
 using Xunit;
 
 namespace FunGame.Tests
@@ -28,6 +33,23 @@ namespace FunGame.Tests
             GameRun run = GameRun.Played.Value;
             Assert.True(run.WaveWatched && run.ShipsAtClose > 0);
             Assert.Equal(run.ShipsAtClose, run.MostShipsAfter);
+        }
+
+        [Fact]
+        public void ALevelThatDoesNotSellTheEquippedGunEquipsOneItSells()
+        {
+            // The level-1 story has the pilot buy a beam gun; level 3 sells lasers only, and its shop
+            // looks the equipped gun up in its list.
+            var content = new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Content"));
+            var pilot = new PlayerData
+            {
+                CurrentShipAttributes = content.Load<ShipAttributes>("PlayerBomber1"),
+                ForwardGunAttributes = content.Load<WeaponAttributes>("Weapons/PlayerBeamGun1"),
+                TurretAttributes = content.Load<WeaponAttributes>("Weapons/PlayerLaserTurret1"),
+            };
+            pilot.LoadStoryModeAttributes(content, 3);
+            Assert.Equal("Valkyrie Bomber 1", pilot.CurrentShipAttributes.Name);
+            Assert.Equal("Laser Gun 1", pilot.ForwardGunAttributes.Name);
         }
 
         [Fact]
