@@ -12,24 +12,44 @@ using Xunit;
 namespace FunGame.Tests
 {
     /// <summary>
-    /// A virtual SDL game pad, as the game reads only pads. Each press holds a button for five
-    /// frames; Update gives the active top screen once no button is held.
+    /// Starts the real game (under Xvfb in CI) on a new profile and plays it with a virtual SDL
+    /// game pad, as the game reads only pads: A at "Press any button", B on the trial screen,
+    /// CAMPAIGN, New Game, then, with the ship left idle, watches level 1's first wave for a minute
+    /// after its window closes, or until a ship joins it; Start, Quit Game and A back to the main
+    /// menu, down to EXIT, A, and A again to confirm. One run for the start and campaign tests, as
+    /// a process starts the game once.
     /// </summary>
-    abstract class PadPlayer : GameComponent
+    class GameRun : GameComponent
     {
         const string Sdl = "libSDL2-2.0.so.0";
         [DllImport(Sdl)] static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
         [DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int index);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr pad, int button, byte value);
-        protected const int A = 0, B = 1, Start = 6, Down = 12;
+        const int A = 0, B = 1, Start = 6, Down = 12;
+
+        public static readonly Lazy<GameRun> Played = new Lazy<GameRun>(() =>
+        {
+            // The content screen fills the shop lists once per process; other tests filled them too.
+            BuyLists.ClearLists();
+            Environment.SetEnvironmentVariable("FUNGAME_STORAGE", Directory.CreateTempSubdirectory().FullName);
+            using (MainGame game = new MainGame())
+            {
+                GameRun run = new GameRun(game);
+                game.Components.Add(run);
+                game.Run();
+                return run;
+            }
+        });
+
         IntPtr pad;
         int frame, held = -1;
-        public bool TimedOut;
-        protected PadPlayer(Game game) : base(game) { }
+        GameScreen previous;
+        public bool SawMainMenu, SawExitConfirm, WaveWatched, TimedOut;
+        public double WaveClosedAt = -1;
+        public int ShipsAtClose, MostShipsAfter;
+        GameRun(Game game) : base(game) { }
 
-        protected void Press(int button) { SDL_JoystickSetVirtualButton(pad, button, 1); held = button; frame = 0; }
-
-        protected abstract void Play(GameScreen top);
+        void Press(int button) { SDL_JoystickSetVirtualButton(pad, button, 1); held = button; frame = 0; }
 
         public override void Update(GameTime gameTime)
         {
@@ -49,43 +69,8 @@ namespace FunGame.Tests
                 return;
             }
             GameScreen top = Game.Components.OfType<ScreenManager>().First().GetScreens().LastOrDefault();
-            if (top != null && top.ScreenState == ScreenState.Active)
-                Play(top);
-        }
-    }
-
-    /// <summary>
-    /// Starts the real game (under Xvfb in CI) on a new profile and plays it with the virtual pad:
-    /// A at "Press any button", B on the trial screen, CAMPAIGN, New Game, then, with the ship
-    /// left idle, watches level 1's first wave for a minute after its window closes, or until a ship
-    /// joins it; Start, Quit
-    /// Game and A back to the main menu, down to EXIT, A, and A again to confirm. One run for
-    /// the start and campaign tests, as a process starts the game once.
-    /// </summary>
-    class GameRun : PadPlayer
-    {
-        public static readonly Lazy<GameRun> Played = new Lazy<GameRun>(() =>
-        {
-            // The content screen fills the shop lists once per process; other tests filled them too.
-            BuyLists.ClearLists();
-            Environment.SetEnvironmentVariable("FUNGAME_STORAGE", Directory.CreateTempSubdirectory().FullName);
-            using (MainGame game = new MainGame())
-            {
-                GameRun run = new GameRun(game);
-                game.Components.Add(run);
-                game.Run();
-                return run;
-            }
-        });
-
-        public bool SawMainMenu, SawExitConfirm, WaveWatched;
-        public double WaveClosedAt = -1;
-        public int ShipsAtClose, MostShipsAfter;
-        GameScreen previous;
-        GameRun(Game game) : base(game) { }
-
-        protected override void Play(GameScreen top)
-        {
+            if (top == null || top.ScreenState != ScreenState.Active)
+                return;
             if (top is LoadingFinishedScreen || top is ConversationScreen || top is CampaignMenuScreen)
                 Press(A);
             else if (top is TrialScreen || top is DockingScreen)
