@@ -467,7 +467,8 @@ namespace FunGame
 
         /// <summary>
         /// Docking hides the player's ship; undocking launches it again from the base with the
-        /// loadout bought in dock. A dead player goes back to dock after three seconds.
+        /// loadout bought in dock. A dead player goes back to dock after three seconds, or, where the
+        /// story allows no docking screen to undock from, flies again from the base.
         /// </summary>
         void UpdateDocking(GameTime gameTime)
         {
@@ -480,7 +481,10 @@ namespace FunGame
                 {
                     PlayerDied = false;
                     diedTime = 0;
-                    PlayerDocked = true;
+                    if (TriggerSystem.AllowDockingScreen(this))
+                        PlayerDocked = true;
+                    else
+                        wasDocked = true;
                 }
             }
             if (PlayerDocked && !wasDocked)

@@ -23,6 +23,21 @@ namespace FunGame.Tests
             public override T Load<T>(string name) => (T)(object)new PowerOrbAttributes { Type = Enum.Parse<PowerOrbTypes>(name.Split('\\').Last()) };
         }
 
+        // Textures are blank stand-ins, as the tests have no graphics device.
+        public static Texture2D Blank()
+        {
+            var texture = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
+            GC.SuppressFinalize(texture);
+            return texture;
+        }
+
+        // The built content, but for its textures.
+        public class BuiltContent : ContentManager
+        {
+            public BuiltContent() : base(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Content")) { }
+            public override T Load<T>(string name) => typeof(T) == typeof(Texture2D) ? (T)(object)Blank() : base.Load<T>(name);
+        }
+
         static readonly Game game = new Game { Content = new OrbContent() };
 
         public static ScreenManager Manager()
