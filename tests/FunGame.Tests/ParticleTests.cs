@@ -38,22 +38,30 @@ namespace FunGame.Tests
         [Fact]
         public void ShockwaveGrowsToItsLimitAndDamagesWhatItReachesOnce()
         {
-            AbaddonContent.shock1 = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
-            GC.SuppressFinalize(AbaddonContent.shock1);
-            var scene = (Scene)RuntimeHelpers.GetUninitializedObject(typeof(Scene));
-            scene.EnemyShips = new List<Ship>();
-            scene.Player = (Player)RuntimeHelpers.GetUninitializedObject(typeof(Player));
-            typeof(Player).GetField("ship", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scene.Player, new Ship());
-            Ship near = Target(scene, 300), far = Target(scene, 1000);
+            // The game's start loads the shockwave picture again; the test leaves it as it found it.
+            Texture2D shock1 = AbaddonContent.shock1;
+            AbaddonContent.shock1 = Fakes.Blank();
+            try
+            {
+                var scene = (Scene)RuntimeHelpers.GetUninitializedObject(typeof(Scene));
+                scene.EnemyShips = new List<Ship>();
+                scene.Player = (Player)RuntimeHelpers.GetUninitializedObject(typeof(Player));
+                typeof(Player).GetField("ship", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scene.Player, new Ship());
+                Ship near = Target(scene, 300), far = Target(scene, 1000);
 
-            var wave = new AnimatedSprite();
-            wave.InitializeShockwave(Vector2.Zero, 400, scene, 5, EntityType.PLAYER_TYPE, NetworkEntityType.DontCare, -1, Color.White, true, false);
-            for (int i = 0; i < 60; i++)
-                wave.Update(Elapsed(0.02));
-            Assert.Equal(2f, wave.Scale);
-            Assert.True(wave.Removable);
-            Assert.Equal(95f, near.Armor);
-            Assert.Equal(100f, far.Armor);
+                var wave = new AnimatedSprite();
+                wave.InitializeShockwave(Vector2.Zero, 400, scene, 5, EntityType.PLAYER_TYPE, NetworkEntityType.DontCare, -1, Color.White, true, false);
+                for (int i = 0; i < 60; i++)
+                    wave.Update(Elapsed(0.02));
+                Assert.Equal(2f, wave.Scale);
+                Assert.True(wave.Removable);
+                Assert.Equal(95f, near.Armor);
+                Assert.Equal(100f, far.Armor);
+            }
+            finally
+            {
+                AbaddonContent.shock1 = shock1;
+            }
         }
     }
 }

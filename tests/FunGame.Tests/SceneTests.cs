@@ -77,34 +77,46 @@ namespace FunGame.Tests
             scene.Time = 50;
             scene.LocalPlayerData.CurrentShipAttributes = new ShipAttributes { Name = "" };
             var textures = (Dictionary<string, Texture2D>)typeof(ProjectileTextures).GetField("projectileTextures", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            // The game's start loads these names into the cache and throws on any already there, so
+            // the names added here leave it again.
+            var added = new List<string>();
             foreach (string texture in new[] { "invulnerability1", "invulnerability2", "shield", "squadLeaderAura" })
-                textures.TryAdd("Images\\" + texture, Fakes.Blank());
-            scene.PlayerBase.Ship = scene.AddShip(new Vector2(1500, 0), EntityType.PLAYER_TYPE, NetworkEntityType.PlayerBaseType, 0, false);
-            Ship ship = scene.Player.Ship = scene.AddShip(Vector2.Zero, EntityType.PLAYER_TYPE, NetworkEntityType.PlayerType, 1, false);
-            var table = (Dictionary<string, Trigger>)typeof(TriggerSystem).GetField("triggers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene.TriggerSystem);
-            MethodInfo updateDocking = typeof(Scene).GetMethod("UpdateDocking", BindingFlags.NonPublic | BindingFlags.Instance);
-            void LoseThePilot()
+                if (textures.TryAdd("Images\\" + texture, Fakes.Blank()))
+                    added.Add("Images\\" + texture);
+            try
             {
-                ship.Removable = scene.PlayerDied = true;
+                scene.PlayerBase.Ship = scene.AddShip(new Vector2(1500, 0), EntityType.PLAYER_TYPE, NetworkEntityType.PlayerBaseType, 0, false);
+                Ship ship = scene.Player.Ship = scene.AddShip(Vector2.Zero, EntityType.PLAYER_TYPE, NetworkEntityType.PlayerType, 1, false);
+                var table = (Dictionary<string, Trigger>)typeof(TriggerSystem).GetField("triggers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene.TriggerSystem);
+                MethodInfo updateDocking = typeof(Scene).GetMethod("UpdateDocking", BindingFlags.NonPublic | BindingFlags.Instance);
+                void LoseThePilot()
+                {
+                    ship.Removable = scene.PlayerDied = true;
+                    updateDocking.Invoke(scene, new object[] { new GameTime() });
+                    scene.Time += 3.1;
+                    updateDocking.Invoke(scene, new object[] { new GameTime() });
+                }
+
+                // Level 2 before its station falls: back docked, to undock from the docking screen.
+                scene.TriggerSystem.Initialize();
+                table["Level1_CameraArrive_1"].Triggered = true;
+                LoseThePilot();
+                Assert.True(scene.PlayerDocked);
+                scene.PlayerDocked = false;
                 updateDocking.Invoke(scene, new object[] { new GameTime() });
-                scene.Time += 3.1;
-                updateDocking.Invoke(scene, new object[] { new GameTime() });
+
+                // Once StationDestroyed has fired no docking screen opens until the final dock.
+                table["StationDestroyed"].Triggered = true;
+                LoseThePilot();
+                Assert.False(scene.PlayerDocked);
+                Assert.False(ship.Removable);
+                Assert.Equal(new Vector2(1500, 0), ship.K.position);
             }
-
-            // Level 2 before its station falls: back docked, to undock from the docking screen.
-            scene.TriggerSystem.Initialize();
-            table["Level1_CameraArrive_1"].Triggered = true;
-            LoseThePilot();
-            Assert.True(scene.PlayerDocked);
-            scene.PlayerDocked = false;
-            updateDocking.Invoke(scene, new object[] { new GameTime() });
-
-            // Once StationDestroyed has fired no docking screen opens until the final dock.
-            table["StationDestroyed"].Triggered = true;
-            LoseThePilot();
-            Assert.False(scene.PlayerDocked);
-            Assert.False(ship.Removable);
-            Assert.Equal(new Vector2(1500, 0), ship.K.position);
+            finally
+            {
+                foreach (string texture in added)
+                    textures.Remove(texture);
+            }
         }
     }
 }
