@@ -137,6 +137,7 @@ namespace FunGame
             : base(game)
         {
             _content = new ContentManager(game.Content.ServiceProvider, contentFolder);
+            MediaPlayer.MediaStateChanged += UpdateStateChange;
             laserEffect = _content.Load<SoundEffect>(@"Sound Effects/SpitLaser");
             rocketEffect = _content.Load<SoundEffect>(@"Sound Effects/RocketLaunch");
             seekerEffect = _content.Load<SoundEffect>(@"Sound Effects/Seeker");
@@ -166,6 +167,7 @@ namespace FunGame
             for (int i = 0; i < MaxBeamSounds; i++)
             {
                 beamSounds[i] = beamEffect.CreateInstance();
+                beamSounds[i].IsLooped = true;
             }
         }
 
@@ -518,10 +520,10 @@ namespace FunGame
                 throw new ArgumentException("Bad sound effect index");
             }
 
-            // Only a Playing instance is stopped and freed. A paused one keeps its slot.
+            // A playing or paused instance is stopped and freed.
             if (_playingSounds[index] != null)
             {
-                if (_playingSounds[index].State == SoundState.Playing)
+                if (_playingSounds[index].State != SoundState.Stopped)
                 {
                     _playingSounds[index].Stop();
                     _playingSounds[index].Dispose();
@@ -539,7 +541,7 @@ namespace FunGame
 
             if (beamSounds[index] != null)
             {
-                if (beamSounds[index].State == SoundState.Playing)
+                if (beamSounds[index].State != SoundState.Stopped)
                 {
                     // Stopped but not disposed, because pool instances are reused.
                     beamSounds[index].Stop();
@@ -615,6 +617,7 @@ namespace FunGame
                 {
                     _currentSong = null;
                     _isMusicPaused = false;
+                    CurrentSong = "";
                 }
             }
 
@@ -666,6 +669,11 @@ namespace FunGame
                     if (_playingSounds[i] != null)
                         if (_playingSounds[i].State == SoundState.Paused)
                             _playingSounds[i].Resume();
+                ResumePool(laserSounds);
+                ResumePool(rocketSounds);
+                ResumePool(seekerSounds);
+                ResumePool(explosionSounds);
+                ResumePool(beamSounds);
                 if (!_isMusicPaused)
                 {
                     MediaPlayer.Resume();
@@ -677,6 +685,11 @@ namespace FunGame
                     if (_playingSounds[i] != null)
                         if (_playingSounds[i].State == SoundState.Playing)                        
                             _playingSounds[i].Pause();
+                PausePool(laserSounds);
+                PausePool(rocketSounds);
+                PausePool(seekerSounds);
+                PausePool(explosionSounds);
+                PausePool(beamSounds);
                 // Paused whatever _isMusicPaused says. The flag is kept so re-enabling respects
                 // it.
                 MediaPlayer.Pause();
@@ -698,6 +711,20 @@ namespace FunGame
                     return i;
             }
             return -1;
+        }
+
+        void PausePool(SoundEffectInstance[] pool)
+        {
+            for (int i = 0; i < pool.Length; i++)
+                if (pool[i].State == SoundState.Playing)
+                    pool[i].Pause();
+        }
+
+        void ResumePool(SoundEffectInstance[] pool)
+        {
+            for (int i = 0; i < pool.Length; i++)
+                if (pool[i].State == SoundState.Paused)
+                    pool[i].Resume();
         }
         #endregion
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 // The game runs alone, not beside tests that change the trial flag or the shop lists.
@@ -44,7 +45,7 @@ namespace FunGame.Tests
         IntPtr pad;
         int frame, held = -1;
         GameScreen previous;
-        public bool SawMainMenu, SawExitConfirm, WaveWatched, TimedOut;
+        public bool SawMainMenu, SawExitConfirm, WaveWatched, TimedOut, TitleSongAtMenu;
         public double WaveClosedAt = -1;
         public int ShipsAtClose, MostShipsAfter;
         GameRun(Game game) : base(game) { }
@@ -78,6 +79,10 @@ namespace FunGame.Tests
             else if (top is MainMenuScreen menu)
             {
                 SawMainMenu = true;
+                // The title song (0.25 s, not looped) has ended before the menu first shows; the
+                // menu plays it again.
+                if (!WaveWatched)
+                    TitleSongAtMenu = MediaPlayer.State == MediaState.Playing;
                 // CAMPAIGN is the first of the seven entries, EXIT the last.
                 int wanted = WaveWatched ? 6 : 0;
                 Press(menu.CurrentSelection == wanted ? A : Down);
@@ -119,6 +124,7 @@ namespace FunGame.Tests
         {
             GameRun run = GameRun.Played.Value;
             Assert.True(run.SawMainMenu && run.SawExitConfirm && !run.TimedOut);
+            Assert.True(run.TitleSongAtMenu);
         }
     }
 }
