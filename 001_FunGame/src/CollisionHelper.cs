@@ -173,7 +173,10 @@ namespace FunGame
             // A touch exactly at the radius counts as a collision.
             if (normalSqrMagnitude <= radiusSqr)
             {
-                result.Normal.Normalize();
+                if (normalSqrMagnitude > 0f)
+                {
+                    result.Normal.Normalize();
+                }
                 // Distance is the penetration depth. Example: radius 10 with center 6 from the
                 // segment gives 4. Normal points from the segment toward the center and is zero
                 // length if the center lies on it.
