@@ -90,7 +90,7 @@ namespace FunGame
                     currentCommunication = new Communication(enemyTexture, parseText(text));
                     break;
                 case (int)CommunicationFace.Boss:
-                    currentCommunication = new Communication(stationTexture, parseText(text));
+                    currentCommunication = new Communication(stationTexture ?? enemyTexture, parseText(text));
                     break;
                 case (int)CommunicationFace.Commander:
                     currentCommunication = new Communication(commanderTexture, parseText(text));
