@@ -143,6 +143,8 @@ namespace FunGame
                             actionMap.Remove(oldButton);
                     }
                 }
+                else if (actionMap.ContainsKey(button))
+                    reverseMap.Remove(actionMap[button]);
                 // The reverse map is written only under Swap; under other rules one action can end
                 // up on several buttons while reverseMap keeps its old entry.
                 reverseMap[action] = button;
@@ -172,6 +174,8 @@ namespace FunGame
                             actionMapSticks.Remove(oldStick);
                     }
                 }
+                else if (actionMapSticks.ContainsKey(stick))
+                    reverseMapSticks.Remove(actionMapSticks[stick]);
                 reverseMapSticks[action] = stick;
             }
             actionMapSticks[stick] = action;
