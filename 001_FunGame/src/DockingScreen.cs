@@ -200,7 +200,8 @@ namespace FunGame
             base.LoadContent();
 
             // This orb menu is built from ScreenManager's player data, with the same tab index as
-            // the one from the constructor, and is also added to guiItems.
+            // the one from the constructor, and takes that one's place in guiItems.
+            guiItems.Remove(orbMenu);
             orbMenu = new OrbInventoryMenu(true, 6 + baseIndex, this, ScreenManager.LocalPlayerData);
             orbMenu.Position = ScreenManager.centerOfScreen - new Vector2(380, 200);
             guiItems.Add(orbMenu);

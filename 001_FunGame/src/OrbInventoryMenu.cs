@@ -182,9 +182,6 @@ namespace FunGame
 
         public override void Draw(GameTime gameTime)
         {
-            // DockingScreen also builds a copy whose content it never loads; only the loaded one draws.
-            if (backTexture == null)
-                return;
             int rows = boxes.Count / Columns;
             // Out of the dock the menu stands on its own, over a backdrop.
             if (!inDock)
