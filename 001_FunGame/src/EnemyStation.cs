@@ -371,10 +371,10 @@ namespace FunGame {
             centerShip.Shields = packetReader.ReadSingle();
             centerShip.Energy = packetReader.ReadSingle();
             for (int i = 0; i < 4; ++i) {
-                // A slot already null here reads nothing. It must also be absent on the sender, or
-                // the remaining fields misalign.
+                // A slot already null here still consumes the sender's fields for that slot, which
+                // are discarded.
+                bool exists = packetReader.ReadBoolean();
                 if (partShip[i] != null) {
-                    bool exists = packetReader.ReadBoolean();
                     if (exists) {
                         int partID = packetReader.ReadInt32();
                         scene.NetworkShips.AddNPCShip(partShip[i], partID);
@@ -386,6 +386,12 @@ namespace FunGame {
                         partShip[i].Removable = true;
                         partShip[i] = null;
                     }
+                }
+                else if (exists) {
+                    packetReader.ReadInt32();
+                    packetReader.ReadSingle();
+                    packetReader.ReadSingle();
+                    packetReader.ReadSingle();
                 }
             }
         }
