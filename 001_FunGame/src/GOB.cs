@@ -37,7 +37,7 @@ namespace FunGame
 			}
 			else
 			{
-				closestDist = normDist2 + 5000.0f;
+				closestDist = 3000.0f - (normDist2 + 5000.0f);
 			}
 
 			tempDist = 3000.0f - normDist1;
