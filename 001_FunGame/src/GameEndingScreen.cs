@@ -766,7 +766,7 @@ namespace FunGame
         /// </summary>
         public void UpdateBraggingRights()
         {
-            int i1 = ScreenManager.LocalGameData.MultiplayerScores.MostDestructive();
+            int i1 = ScreenManager.LocalGameData.MultiplayerScores.MostValuable();
             int i2 = ScreenManager.LocalGameData.MultiplayerScores.MostDeadly();
             int i3 = ScreenManager.LocalGameData.MultiplayerScores.MostHonorable();
             int i4 = ScreenManager.LocalGameData.MultiplayerScores.MostDamaging();
