@@ -210,7 +210,7 @@ namespace FunGame
                     }
                     else
                     {
-                        if (waitTime > 27)
+                        if (waitTime > 27 && waitTime - (float)gameTime.ElapsedGameTime.TotalSeconds <= 27)
                         {
                             MessageBoxScreen confirmDroppedGameMessageBox = new MessageBoxScreen("You have been dropped from the game!");
                             confirmDroppedGameMessageBox.Accepted += ConfirmDroppedGameAccepted;
@@ -561,7 +561,7 @@ namespace FunGame
             LocalNetworkGamer lgamer = networkSession.LocalGamers[0];
             packetWriter.Write((byte)PacketType.AnglePacket);
             packetWriter.Write(scene.LocalGameData.CurrentLevelAngle);
-            packetWriter.Write(scene.LocalGameData.CurrentLevel - 1);
+            packetWriter.Write(scene.LocalGameData.CurrentLevel);
             lgamer.SendData(packetWriter, SendDataOptions.ReliableInOrder, gamer);
         }
         void ConfirmDroppedGameAccepted(object sender, PlayerIndexEventArgs e)

@@ -323,7 +323,7 @@ namespace FunGame
                         if (joiner == null) break;
                         packetWriter.Write((byte)PacketType.AnglePacket);
                         packetWriter.Write(LocalGameData.CurrentLevelAngle);
-                        packetWriter.Write(LocalGameData.CurrentLevel - 1);
+                        packetWriter.Write(LocalGameData.CurrentLevel);
                         NetworkSession.LocalGamers[0].SendData(packetWriter, SendDataOptions.ReliableInOrder, joiner);
                         if (EnemyStation.IsCreated)
                             EnemyStation.WriteExistingPacket(packetWriter, id);
