@@ -59,9 +59,9 @@ namespace FunGame
                 string name = wp.Name;
 
                 // Lists only level-1 guns from families other than the equipped one. This reads
-                // Name.Substring(0, 6), so both names need at least six characters and an equipped
-                // gun.
-                if (name.EndsWith("1") && name.Substring(0, 6) != currentAttr.Name.Substring(0, 6))
+                // Name.Substring(0, 6), so both names need at least six characters; with no gun
+                // equipped every level-1 gun is listed.
+                if (name.EndsWith("1") && (currentAttr.Name == null || name.Substring(0, 6) != currentAttr.Name.Substring(0, 6)))
                 {
                     BuyListEntry entry = new BuyListEntry(name, name, (int)pair.Value.Value, 0, screen);
                     entry.BuyListType = BuyListType.FixedGun;
