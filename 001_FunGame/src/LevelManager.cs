@@ -605,10 +605,10 @@ namespace FunGame
                         
                         CreateFormation(spawnFormation, formationString, spawnLocation, true, networkSession);
 
-                        // The int cast happens before the multiply by 1000, so the wait is rounded
-                        // down to whole seconds: value 250 at rate 100 gives 2000 ms, not 2500.
+                        // The wait is value / rate seconds, converted to milliseconds before the
+                        // int cast: value 250 at rate 100 gives 2500 ms.
                         // The level's increase rate does not apply here.
-                        randomSupplySpawnIntervalTime = timer + (int)((float)spawnFormation.FormationValue / (float)levelData.SpawnValuePerSecond)*1000;
+                        randomSupplySpawnIntervalTime = timer + (int)((float)spawnFormation.FormationValue / (float)levelData.SpawnValuePerSecond * 1000);
                     }
 
                     // Shares randomSpawnIntervalTime with gate spawns, so one spawn pushes the
