@@ -26,11 +26,11 @@ namespace FunGame.ParticleSystem
          */
         public void UnloadContent()
         {
-            // Each pass unloads the first item, which stays in place, so the whole list is emptied
+            // Each pass unloads one item, which stays in place, so the whole list is emptied
             // only by the Clear that follows.
             for (int i = 0; i < this.Count; i++)
             {
-                this[0].UnloadContent();
+                this[i].UnloadContent();
             }
             this.Clear();
         }
