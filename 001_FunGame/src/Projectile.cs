@@ -691,7 +691,7 @@ namespace FunGame
                                             attributes.ProjectileType,
                                             hasEmpEffect);
                                     }
-                                    break;
+                                    return;
                                 }
                             }
                         }
@@ -738,10 +738,13 @@ namespace FunGame
                             if (netType == NetworkEntityType.PlayerType)
                             {
                                 newShipListBeam.Clear();
-                                foreach (KeyValuePair<int, Ship> pair in
-                                    scene.NetworkShips.playerShips)
+                                lock (scene.NetworkShips.SyncObject)
                                 {
-                                    newShipListBeam.Add(pair.Value);
+                                    foreach (KeyValuePair<int, Ship> pair in
+                                        scene.NetworkShips.playerShips)
+                                    {
+                                        newShipListBeam.Add(pair.Value);
+                                    }
                                 }
 
                                 //make sure the projectile is not able to damage the parent (because it
@@ -933,10 +936,10 @@ namespace FunGame
 
                 // Uses the same distance falloff as the ship hit: full damage to 10000 units, none
                 // at 20000.
-                if (BeamLength > 10000.0f && owner.NetType == NetworkEntityType.PlayerType)
+                if (minDistance > 10000.0f && owner.NetType == NetworkEntityType.PlayerType)
                 {
                     damage *= Math.Max(1.0f -
-                        (BeamLength - 10000.0f) / 10000.0f,
+                        (minDistance - 10000.0f) / 10000.0f,
                         0.0f);
                 }
                 orb.SubtractWallEnergy(damage);
@@ -1095,6 +1098,8 @@ namespace FunGame
             {
                 if (netType == NetworkEntityType.PlayerType)
                 {
+                    lock (scene.NetworkShips.SyncObject)
+                    {
                     foreach (KeyValuePair<int, Ship> pair in
                         scene.NetworkShips.playerShips)
                     {
@@ -1116,6 +1121,7 @@ namespace FunGame
                                 }
                             }
                         }
+                    }
                     }
                 }
 
