@@ -297,6 +297,12 @@ namespace FunGame
             // 1920x1080 backbuffer gives (1.5, 1.5).
             scaleTo720p = new Vector2(vp.Width / 1280.0f, vp.Height / 720.0f);
 
+            // Screens added above came after LoadContent ran, so load their content here.
+            foreach (GameScreen screen in screens)
+            {
+                screen.LoadContent();
+            }
+
             isInitialized = true;
         }
 
