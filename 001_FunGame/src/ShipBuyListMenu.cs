@@ -30,8 +30,8 @@ namespace FunGame
 
             ShipAttributes SourceData = screen.ScreenManager.LocalPlayerData.CurrentShipAttributes;
 
-            // Without a current ship name no upgrade entry is added, but the loop below still
-            // calls Substring on that name.
+            // Without a current ship name no upgrade entry is added, and the loop below lists
+            // every level-1 hull.
             if (SourceData.Name != null)
             {
 
@@ -63,7 +63,7 @@ namespace FunGame
                 // Only level-1 hulls from other families are listed. Families are compared by the
                 // first six characters, so every ship name needs at least six characters or
                 // Substring throws.
-                if (shipName.EndsWith("1") && shipName.Substring(0,6) != SourceData.Name.Substring(0,6))
+                if (shipName.EndsWith("1") && (SourceData.Name == null || shipName.Substring(0,6) != SourceData.Name.Substring(0,6)))
                 {
                     BuyListEntry TempEntry = new BuyListEntry(shipName, shipName, (int)ShipI.Value.ShipValue, 0, screen);
                     TempEntry.BuyListType = BuyListType.Ship;
