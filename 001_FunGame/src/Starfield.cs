@@ -269,7 +269,7 @@ namespace FunGame
                                              graphicsDevice.Viewport.Height);
             graphicsDevice.Clear(backgroundColor);
             // clouds
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             cloudEffect.Begin();
             cloudEffectPosition.SetValue(this.position);
             ColorParam1.SetValue(color1);
@@ -277,9 +277,9 @@ namespace FunGame
             cloudEffect.CurrentTechnique.Passes[0].Begin();
             spriteBatch.Draw(cloudTexture, bounds, null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 1);
             
+            spriteBatch.End();
             cloudEffect.CurrentTechnique.Passes[0].End();
             cloudEffect.End();
-            spriteBatch.End();
             // don't draw stars if we move too much
             if (stepsize.Length() > maximumMovementPerUpdate)
             {
