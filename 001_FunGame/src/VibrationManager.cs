@@ -37,6 +37,8 @@ namespace FunGame
         {
             for (int i = 0; i < 4; i++)
             {
+                gamepadVibrate[i].Left = 0f;
+                gamepadVibrate[i].Right = 0f;
                 if (GamePad.GetState((PlayerIndex)i).IsConnected)
                 {
                     GamePad.SetVibration((PlayerIndex)i, 0f, 0f);
