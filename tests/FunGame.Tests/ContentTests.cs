@@ -22,11 +22,11 @@ namespace FunGame.Tests
         public void DataAssetsLoadBackIntoTheirXmlValues()
         {
             string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "001_FunGame/Content/Content.mgcb")))
+            while (!File.Exists(Path.Combine(dir, "FunGame/Content/Content.mgcb")))
                 dir = Path.GetDirectoryName(dir);
-            string content = Path.Combine(dir, "001_FunGame/Content");
+            string content = Path.Combine(dir, "FunGame/Content");
             // mgcb builds into the game's output folder, the one beside these tests' own output.
-            string built = Path.Combine(dir, "001_FunGame", Path.GetRelativePath(Path.Combine(dir, "tests/FunGame.Tests"), AppContext.BaseDirectory), "Content");
+            string built = Path.Combine(dir, "FunGame", Path.GetRelativePath(Path.Combine(dir, "tests/FunGame.Tests"), AppContext.BaseDirectory), "Content");
             var entries = Regex.Matches(File.ReadAllText(Path.Combine(content, "Content.mgcb")), @"/importer:XmlImporter\s+/processor:\S+\s+/build:(.+);(.+)");
             Assert.True(entries.Count > 200);
             foreach (Match m in entries)
