@@ -246,10 +246,10 @@ namespace FunGame
             // These results are never read after loading. The point is to place the carrier, gate,
             // blank ship, station and enemy station parts in the ContentManager cache before
             // gameplay, where loading them mid-frame would stall.
-            ShipAttributes dstest = content.Load<ShipAttributes>("PlayerCarrier");
-            ShipAttributes dsTest = content.Load<ShipAttributes>("Gate");
-            ShipAttributes dsT = content.Load<ShipAttributes>("BlankShip");
-            ShipAttributes ds = content.Load<ShipAttributes>("FriendlyStation");
+            ShipAttributes carrier = content.Load<ShipAttributes>("PlayerCarrier");
+            ShipAttributes gate = content.Load<ShipAttributes>("Gate");
+            ShipAttributes blankShip = content.Load<ShipAttributes>("BlankShip");
+            ShipAttributes friendlyStation = content.Load<ShipAttributes>("FriendlyStation");
             s = content.Load<ShipAttributes>("EnemyStationPart1");
             s = content.Load<ShipAttributes>("EnemyStationPart2");
             s = content.Load<ShipAttributes>("EnemyStationPart3");
@@ -347,7 +347,7 @@ namespace FunGame
             Texture2D t = content.Load<Texture2D>("Images/bar_abaddon");
             Texture2D d = content.Load<Texture2D>("Images/abaddonFrame");
             Texture2D df = content.Load<Texture2D>("Images/abaddonFrameRed");
-            Texture2D waqwa = content.Load<Texture2D>("Images/orb");
+            Texture2D _orb = content.Load<Texture2D>("Images/orb");
 
             Texture2D _shipPlayerCarrier = content.Load<Texture2D>("Images/PlayerCarrier");
             Texture2D _shipPlayerCruiser = content.Load<Texture2D>("Images/HeroCruiser");

@@ -22,13 +22,13 @@ namespace FunGame
 		private Pool<ControllerNotification> notePool = new Pool<ControllerNotification>(10);
         public Pool<ControllerNotification> NotePool { get { return notePool; } }
 
-        private PlayerData gameData;
+        private PlayerData playerData;
         private float xScale = ScreenManager.scaleTo720p.X;
         private float yScale = ScreenManager.scaleTo720p.Y;
 
-        public ControllerInfoGUI( PlayerData gameData )
+        public ControllerInfoGUI( PlayerData playerData )
         {
-            this.gameData = gameData;
+            this.playerData = playerData;
         }
 
         public bool HasID(int id)
@@ -48,7 +48,7 @@ namespace FunGame
         {
             // When the player has hints turned off, or no pooled note is free, the call does
             // nothing.
-            if (gameData.ControllerInfo == false || notePool.AvailableCount == 0)
+            if (playerData.ControllerInfo == false || notePool.AvailableCount == 0)
                 return;
 
             // A hint whose text is already showing is not added again. Its timer restarts instead,
@@ -70,7 +70,7 @@ namespace FunGame
 
 		public void AddNotification(string text, ControllerInfoType controlType, Color color, int id, double timeStamp)
 		{
-			if (gameData.ControllerInfo == false || notePool.AvailableCount == 0)
+			if (playerData.ControllerInfo == false || notePool.AvailableCount == 0)
                 return;
 
             foreach (Pool<ControllerNotification>.Node item in notePool.NodeArray)

@@ -101,8 +101,7 @@ namespace FunGame
             if (input.IsMenuCancel(null, out playerIndex) || input.IsMenuSelect(null, out playerIndex))
             {
                 this.ExitScreen();
-                var toRemove = new MainMenuScreen();
-                this.ScreenManager.AddScreen(toRemove, playerIndex);
+                this.ScreenManager.AddScreen(new MainMenuScreen(), playerIndex);
             }
         }
     }

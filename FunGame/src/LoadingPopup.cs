@@ -187,7 +187,7 @@ namespace FunGame
                 position.Y += 64;
 
                 Vector2 origin = new Vector2(loadingTexture.Width, loadingTexture.Height) / 2;
-                Vector2 bO = new Vector2(boxTexture.Width, boxTexture.Height) / 2;
+                Vector2 boxOrigin = new Vector2(boxTexture.Width, boxTexture.Height) / 2;
 
                 // increment the timer.  reset it after it reaches 5 dots.
                 loadAnimationTimer += gameTime.ElapsedGameTime;

@@ -255,10 +255,10 @@ namespace FunGame
 
                 float scale = 0.4f;
 
-                Vector2 abaddonPosition = new Vector2(AbaddonContent.abaddon.Width / 2, AbaddonContent.abaddon.Height / 2);
+                Vector2 abaddonHalfSize = new Vector2(AbaddonContent.abaddon.Width / 2, AbaddonContent.abaddon.Height / 2);
                 // Top-left corner that centers the image. With a 720-pixel viewport and a
                 // 200-pixel-high image, Y is 360 - 100 = 260, scaled below to 26.
-                Vector2 aP = (viewportSize / 2.0f) - abaddonPosition;
+                Vector2 abaddonPosition = (viewportSize / 2.0f) - abaddonHalfSize;
 
                 Vector2 position = viewportSize / 2;
                 Vector2 boxPosition = position;
@@ -267,9 +267,9 @@ namespace FunGame
                 position.Y -= 12;
 
                 Vector2 origin = new Vector2(spinnerTexture.Width + 1, spinnerTexture.Height + 1) / 2;
-                Vector2 bO = new Vector2(boxTexture.Width, boxTexture.Height) / 2;
+                Vector2 boxOrigin = new Vector2(boxTexture.Width, boxTexture.Height) / 2;
                 
-                aP.Y = aP.Y * 0.1f;
+                abaddonPosition.Y = abaddonPosition.Y * 0.1f;
                 // Outside story mode the text goes 250 pixels below center; in story mode its Y is
                 // scaled instead. With a 720-pixel viewport and 30-pixel text, (720 - 30) / 2 =
                 // 345 becomes 621.
@@ -330,17 +330,17 @@ namespace FunGame
                 spriteBatch.Draw(pic, Vector2.Zero, Color.White);
                 Vector2 hintPosition = new Vector2();
                 // Vertical offset of the hint from the image top: 515 outside story mode, 85
-                // inside it. With aP.Y at 26 the hint sits at 541.
-                int cruft = 515;
+                // inside it. With abaddonPosition.Y at 26 the hint sits at 541.
+                int hintOffsetY = 515;
                 if (ScreenManager.LocalGameData.GameMode == GameMode.Story)
-                    cruft = 85;
-                hintPosition.Y = aP.Y + cruft;
+                    hintOffsetY = 85;
+                hintPosition.Y = abaddonPosition.Y + hintOffsetY;
                 hintPosition.X = (viewportSize.X - buttonFont.MeasureString(hintString).X) / 2;
                 if (!startup)
                     spriteBatch.DrawString(buttonFont, hintString, hintPosition, Color.DarkOrange);
 
                 if (ScreenManager.LocalGameData.GameMode != GameMode.Story)
-                    spriteBatch.Draw(AbaddonContent.abaddon, aP, Color.White);
+                    spriteBatch.Draw(AbaddonContent.abaddon, abaddonPosition, Color.White);
                 if (ScreenManager.LocalGameData.GameMode == GameMode.Story)
                     spriteBatch.Draw(ringSelector, levelPositions[this.level], null, ringSelectorColor, 0,
                         ringSelectorOrigin, ScreenManager.RingSelectorScale / 10, SpriteEffects.None, 1);
@@ -351,7 +351,7 @@ namespace FunGame
                     {
                         orientation += 0.15f;
                         spriteBatch.Draw(spinnerTexture, position, null, new Color(255, 255, 255, 126), orientation, origin, scale, SpriteEffects.None, 1);
-                        spriteBatch.Draw(boxTexture, boxPosition, null, Color.White, 0, bO, scale,
+                        spriteBatch.Draw(boxTexture, boxPosition, null, Color.White, 0, boxOrigin, scale,
                         SpriteEffects.None, 1);
                         spriteBatch.DrawString(font, message, textPosition, normalColor);
                     }

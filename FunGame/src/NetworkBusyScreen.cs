@@ -99,14 +99,14 @@ namespace FunGame
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             // grab the font for the message
-            SpriteFont largeFont = ScreenManager.MediumFont;
+            SpriteFont font = ScreenManager.MediumFont;
             // set up the string to draw and measure it's size
             string busyMessage = Resources.NetworkBusy;
 
             // get the screensize to help center our text 
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
-            Vector2 textSize = largeFont.MeasureString(busyMessage);
+            Vector2 textSize = font.MeasureString(busyMessage);
             // Centres the text in the viewport. The box below extends 64 pixels left and right and
             // 16 above and below, hence the +128 and +32.
             Vector2 textPosition = (viewportSize - textSize) / 2f;
@@ -134,7 +134,7 @@ namespace FunGame
             // The dots are appended after the text was measured and placed, so neither the box nor
             // the start of the text moves as they appear.
             busyMessage += new string('.', i);
-            spriteBatch.DrawString(largeFont, busyMessage, textPosition, textColor);
+            spriteBatch.DrawString(font, busyMessage, textPosition, textColor);
 
             spriteBatch.End();
         }

@@ -148,39 +148,39 @@ namespace FunGame
             // Goes from 1 to 0 during the second quarter second, lowering the top edge from 235
             // towards 0.
             float expand2Percent = 1 - MathHelper.Clamp((float)((activeTime - expandTime) / expandTime), 0, 1);
-            int heightExtent = (int)(1280 * expandPercent);
+            int widthExtent = (int)(1280 * expandPercent);
             int startExtent = (int)(235 * expand2Percent);
 
             // Placeholder graphics
-            Texture2D xButton = AbaddonContent.controller1;
+            Texture2D controllerTexture = AbaddonContent.controller1;
             // Picks the controller image for the current movement type; any other type keeps
             // controller1.
             if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.SingleAxisRotation)
             {
-                xButton = AbaddonContent.controller3;
+                controllerTexture = AbaddonContent.controller3;
             }
             if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.Independent)
             {
-                xButton = AbaddonContent.controller2;
+                controllerTexture = AbaddonContent.controller2;
             }
             if (XInputHelper.XGamePad.CurrentStatus.CurrentMovementType == MovementType.PointAndThrust)
             {
-                xButton = AbaddonContent.controller1;
+                controllerTexture = AbaddonContent.controller1;
             }
 
             if (returnToMainMenu)
                 this.ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 5) / 6);
             else
                 this.ScreenManager.FadeBackBufferToBlack((TransitionAlpha * 9) / 10);
-            Vector2 origin = new Vector2(0, xButton.Height / 2);
+            Vector2 origin = new Vector2(0, controllerTexture.Height / 2);
             this.ScreenManager.SpriteBatch.Begin();
             // Top half of the backdrop, centred on x = 640; the bottom half reuses the same source
             // rectangle flipped vertically.
-            this.ScreenManager.SpriteBatch.Draw(backTexture, new Rectangle(640 - heightExtent / 2, startExtent, heightExtent, 360 - startExtent), new Rectangle(640 - heightExtent / 2, 0, heightExtent, 360 - startExtent), Color.White);
-            this.ScreenManager.SpriteBatch.Draw(backTexture, new Rectangle(640 - heightExtent / 2, 360, heightExtent, 360 - startExtent), new Rectangle(640 - heightExtent / 2, 0, heightExtent, 360 - startExtent), Color.White, 0, Vector2.Zero, SpriteEffects.FlipVertically, 0);
+            this.ScreenManager.SpriteBatch.Draw(backTexture, new Rectangle(640 - widthExtent / 2, startExtent, widthExtent, 360 - startExtent), new Rectangle(640 - widthExtent / 2, 0, widthExtent, 360 - startExtent), Color.White);
+            this.ScreenManager.SpriteBatch.Draw(backTexture, new Rectangle(640 - widthExtent / 2, 360, widthExtent, 360 - startExtent), new Rectangle(640 - widthExtent / 2, 0, widthExtent, 360 - startExtent), Color.White, 0, Vector2.Zero, SpriteEffects.FlipVertically, 0);
             oMenu.DeltaPosition = curveDelta;
             oMenu.Draw(gameTime);
-            this.ScreenManager.SpriteBatch.Draw(xButton, new Vector2(80, vCenter.Y / 2) - origin + curveDelta, backColor);
+            this.ScreenManager.SpriteBatch.Draw(controllerTexture, new Vector2(80, vCenter.Y / 2) - origin + curveDelta, backColor);
 
             this.ScreenManager.SpriteBatch.End();
 

@@ -194,7 +194,7 @@ namespace FunGame
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
-            Vector2 scale = new Vector2(viewport.Width, viewport.Height);
+            Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
             Color tinter = new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha, TransitionAlpha);
             spriteBatch.Begin();
 
@@ -223,7 +223,7 @@ namespace FunGame
                 spriteBatch.DrawString(ScreenManager.SmallFont, returnString, new Vector2((1280 / 2) - backLength, 624), tinter);
             }
             // Centers the logo in the viewport.
-            Vector2 position = scale / 2f - abaddonOrigin;
+            Vector2 position = viewportSize / 2f - abaddonOrigin;
             spriteBatch.Draw(AbaddonContent.abaddon, position, tinter);
             spriteBatch.End();
 

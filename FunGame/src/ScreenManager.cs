@@ -69,7 +69,7 @@ namespace FunGame
 
         GameData localGameData = new GameData();
 
-        #region Fuel Cell Management
+        #region Storage Device Management
 
         const double storageDisplayTime = 2.5;
 
@@ -519,7 +519,7 @@ namespace FunGame
                 }
             }
 
-#region Fuel Cell Manager
+#region Storage Device Manager
 
             // The selector opens only when no Guide UI is up and no request is pending. A device
             // change request forces it open even so.

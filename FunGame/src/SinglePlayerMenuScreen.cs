@@ -12,7 +12,7 @@ namespace FunGame
 	/// </summary>
 	class SinglePlayerMenuScreen : MenuScreen
 	{
-		MenuEntry storyModeEntry;
+		MenuEntry tutorialEntry;
 		MenuEntry assaultEntry;
 		MenuEntry survivalEntry;
 		MenuEntry ambushEntry;
@@ -37,13 +37,13 @@ namespace FunGame
 
 			// Add entries for each of the available modes.
 			
-			storyModeEntry = new MenuEntry("TUTORIAL");
+			tutorialEntry = new MenuEntry("TUTORIAL");
 			assaultEntry = new MenuEntry("ASSAULT");
 			survivalEntry = new MenuEntry("SURVIVAL");
 			ambushEntry = new MenuEntry("INTERCEPT");
 			practiceEntry = new MenuEntry("PRACTICE");
 
-			storyModeEntry.Selected += StoryEntrySelected;
+			tutorialEntry.Selected += TutorialEntrySelected;
 			assaultEntry.Selected += AssaultEntrySelected;
 			survivalEntry.Selected += SurvivalEntrySelected;
 			ambushEntry.Selected += AmbushEntrySelected;
@@ -184,7 +184,7 @@ namespace FunGame
 		/// <summary>
 		/// Event handler for when the Tutorial menu entry is selected.
 		/// </summary>
-		void StoryEntrySelected(object sender, PlayerIndexEventArgs e)
+		void TutorialEntrySelected(object sender, PlayerIndexEventArgs e)
 		{
 			ScreenManager.LocalGameData.GameMode = GameMode.Tutorial;
 
