@@ -178,14 +178,14 @@ namespace FunGame
         public void Update(GameTime gameTime)
         {
 
-            int timeSinceLastMiniChange = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+            int elapsedMilliseconds = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             // Each frame the nearest friendly ship is looked up again; it falls back to the player
             // base when none qualifies.
             nearestPlayerEnemy = FindNearestGoodGuy();
 
             if (CurrentMiniStateTime <= MiniStateChangeTime )
             { 
-                CurrentMiniStateTime += timeSinceLastMiniChange;
+                CurrentMiniStateTime += elapsedMilliseconds;
             }
 
 
@@ -207,7 +207,7 @@ namespace FunGame
             if (formation.Leader == this)
             {
                 Ship enemyTargetShip = null;
-                Ship playerTargetShip = null;
+                Ship nearestMemberShip = null;
                 // 1e10 works as "no candidate yet", so any real distance replaces it.
                 float chosenPlayerDistance = 1e10f;
                 float chosenEnemyShipDistance = 1e10f;
@@ -237,7 +237,7 @@ namespace FunGame
                     if (!checkEnemyShip.Removable && distMagnitude < chosenEnemyShipDistance & checkEnemyShip.Ship != ship)
                     {
                         chosenEnemyShipDistance = distMagnitude;
-                        playerTargetShip = checkEnemyShip.Ship;
+                        nearestMemberShip = checkEnemyShip.Ship;
                     }
                 }
 
@@ -266,7 +266,7 @@ namespace FunGame
                 // The squadron regroups on the leader when the nearest member has strayed beyond
                 // twice the leader's weapon range, or when the leader's armor drops below a
                 // quarter.
-                if ((playerTargetShip != null && chosenEnemyShipDistance > longestRange2 * 2) || ship.Armor < ship.MaxArmor / 4f)
+                if ((nearestMemberShip != null && chosenEnemyShipDistance > longestRange2 * 2) || ship.Armor < ship.MaxArmor / 4f)
                 {
                     Target targetPlayer = new Target();
                     targetPlayer.Ship = ship;

@@ -76,10 +76,10 @@ namespace FunGame
         /// </summary>
         public static Vector2 Rotate(this Vector2 s, float angle)
         {
-            float x = (float)Math.Sin(angle);
-            float y = (float)Math.Cos(angle);
+            float sin = (float)Math.Sin(angle);
+            float cos = (float)Math.Cos(angle);
 
-            Vector2 v = new Vector2((s.X * y) - (s.Y * x), (s.Y * y) + (s.X * x));
+            Vector2 v = new Vector2((s.X * cos) - (s.Y * sin), (s.Y * cos) + (s.X * sin));
             return v;
         }
 

@@ -126,11 +126,11 @@ namespace FunGame
 
                     Vector2 delta = (turret.AITarget.K.position - turret.K.position);
                     float distance = delta.Length();
-                    float vf = Ship.Turrets[i].Attributes.ProjectileAccel;
+                    float accel = Ship.Turrets[i].Attributes.ProjectileAccel;
                     // Adds a*t/2, the average speed gained over the time t = sqrt(2d/a) needed to
                     // cover the distance from rest. With a = 200 and d = 400, t = 2 and extraVel =
                     // 200. A non-positive acceleration adds nothing and avoids a divide by zero.
-                    float extraVel = (vf <= 0) ? 0 : .5f * vf * (float)Math.Sqrt(2 * distance / vf);
+                    float extraVel = (accel <= 0) ? 0 : .5f * accel * (float)Math.Sqrt(2 * distance / accel);
                     float speed = turret.Attributes.ProjectileSpeed + extraVel;
                     // The returned entity is the shared field, overwritten on every call, so its
                     // position must be read before the next call.
@@ -207,11 +207,11 @@ namespace FunGame
                     if (r > .66)
                     {
                         Vector2 dir = RandomMath.RandomDirection();
-                        float size = RandomMath.RandomBetween(-2000, 2000);
-                        float speed = RandomMath.RandomBetween(200, 1500);
+                        float offsetDistance = RandomMath.RandomBetween(-2000, 2000);
+                        float blastSize = RandomMath.RandomBetween(200, 1500);
                         scene.AudioManager.PlaySound("ExplosionCrack", 2.0f, 0, Scene.camera, Ship.K.position);
 
-                        scene.AddShipExplosion(Ship.K.position + dir * size, speed, 0, EntityType.PLAYER_TYPE, Color.White, speed, true);
+                        scene.AddShipExplosion(Ship.K.position + dir * offsetDistance, blastSize, 0, EntityType.PLAYER_TYPE, Color.White, blastSize, true);
                     }
                 }
             }

@@ -18,8 +18,8 @@ namespace FunGame
         // else If station is destroyed, search only from the perspective of player ship
 		public Entity Update(Ship enemyShip, Ship playerShip, Ship playerBase)
 		{
-			float closestDist = 0.0f;
-			float tempDist = 0.0f;
+			float stationScore = 0.0f;
+			float shipScore = 0.0f;
 
 			// Get enemy ship distance from player ship
 			Vector2 enemyVector = enemyShip.K.position - playerShip.K.position;
@@ -33,16 +33,16 @@ namespace FunGame
 			// 5km further from the ship
 			if (normDist2 < 5000.0f)
 			{
-				closestDist = 1000.0f;
+				stationScore = 1000.0f;
 			}
 			else
 			{
-				closestDist = 3000.0f - (normDist2 + 5000.0f);
+				stationScore = 3000.0f - (normDist2 + 5000.0f);
 			}
 
-			tempDist = 3000.0f - normDist1;
+			shipScore = 3000.0f - normDist1;
 
-			if ((tempDist > closestDist && !playerShip.Removable) || playerBase.Removable)
+			if ((shipScore > stationScore && !playerShip.Removable) || playerBase.Removable)
 			{
 			    return playerShip;
 			}

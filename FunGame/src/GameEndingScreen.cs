@@ -369,12 +369,12 @@ namespace FunGame
 
 
                     // A false return from the first add means the inventory is full. The orb is
-                    // then given through the second method, and the text tells the player the
+                    // then given through ReplaceWeakestPowerOrb, and the text tells the player the
                     // weakest orb is removed.
                     if (!ScreenManager.LocalPlayerData.AddPowerOrbToInventory(powerOrbReward, true))
                     {
                         addedAnywayString = " (Full! Removing weakest power orb)";
-                        ScreenManager.LocalPlayerData.AddPowerOrbToInventory2(powerOrbReward);
+                        ScreenManager.LocalPlayerData.ReplaceWeakestPowerOrb(powerOrbReward);
                     }
 
                     ScreenManager.LocalPlayerData.ResetPowerOrbIventory();
@@ -440,25 +440,25 @@ namespace FunGame
             bestString2.Position = new Vector2(bestString1.Position.X, bestString1.Position.Y + 30);
 
 
-            string string6 = "";
+            string yourScoreText = "";
 
             // Tenths of a second come from integer division of the milliseconds, e.g. 1:05.732
             // gives "01:05.7".
-            string6 = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + "." + (time.Milliseconds / 100).ToString();
+            yourScoreText = time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00") + "." + (time.Milliseconds / 100).ToString();
 
             if (gameMode == GameMode.Intercept)
             {
-                string6 = ScreenManager.LocalGameData.CurrentAmbushKills.ToString();
+                yourScoreText = ScreenManager.LocalGameData.CurrentAmbushKills.ToString();
             }
 
             // A failed Story level has no valid completion time.
             if (gameMode == GameMode.Story && !isSuccess)
             {
-                string6 = "N/A";
+                yourScoreText = "N/A";
             }
 
 
-            yourString2 = new TabMenuLabel(Color.White, string6, 0, this);
+            yourString2 = new TabMenuLabel(Color.White, yourScoreText, 0, this);
             yourString2.Position = new Vector2(yourString1.Position.X, yourString1.Position.Y + 30);
 
 
@@ -1172,11 +1172,11 @@ namespace FunGame
                     foreach (VersusScore vScore in ScreenManager.LocalGameData.MultiplayerScores.VersusScores)
                     {
 
-                        NetworkGamer gamertag1 = networkSession.FindGamerById((byte)vScore.PlayerId);
+                        NetworkGamer gamer = networkSession.FindGamerById((byte)vScore.PlayerId);
 
-                        if (gamertag1 != null)
+                        if (gamer != null)
                         {
-                            string gamertag = gamertag1.Gamertag;
+                            string gamertag = gamer.Gamertag;
                             string score = vScore.ScoreString;
 
                             string placed = "4th. ";
@@ -1195,13 +1195,13 @@ namespace FunGame
                             gamertag = placed + gamertag;
 
                             // Using the width as the origin right-aligns each score at pos2.
-                            float gamertagWidth = font.MeasureString(score).X;
+                            float scoreWidth = font.MeasureString(score).X;
                             // Column width comes from a fixed 20-character sample, so rows line up
                             // whatever the gamertag lengths.
                             float width1 = font.MeasureString("16CHARACTERS12345678").X;
                             Vector2 pos = new Vector2(pos3.X - (width1 + 128) / 2, pos3.Y + i1 * font.LineSpacing);
                             Vector2 pos2 = new Vector2(pos.X + width1 + 128, pos3.Y + i1 * font.LineSpacing);
-                            Vector2 adjust = new Vector2(gamertagWidth, 0);
+                            Vector2 adjust = new Vector2(scoreWidth, 0);
                             Vector2 adjust1 = new Vector2(0f, 0f);
 
                             spriteBatch.DrawString(font, gamertag, pos, GetWhiteColorTransition(), 0, adjust1, 1, SpriteEffects.None, 1);

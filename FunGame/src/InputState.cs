@@ -23,7 +23,7 @@ namespace FunGame
         /// Stick deflection runs from -1 to 1, and a direction counts only at or beyond 0.45. The
         /// value is applied to both the left and right sticks below.
         /// </summary>
-        public const float rightThumbStickDeadZone = .45f;
+        public const float thumbStickDeadZone = .45f;
 
         public readonly KeyboardState[] CurrentKeyboardStates;
         public readonly GamePadState[] CurrentGamePadStates;
@@ -148,45 +148,45 @@ namespace FunGame
                 // RightThumbstickLeft, while -0.60 to -0.70 does not.
                 if (button == Buttons.RightThumbstickLeft)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.X <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.X >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.X <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.X >= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickRight)
                 {
                     // Positive directions mirror the negative ones: current at or above 0.45,
                     // previous at or below it.
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.X >= rightThumbStickDeadZone &&
-                             LastGamePadStates[i].ThumbSticks.Right.X <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.X >= thumbStickDeadZone &&
+                             LastGamePadStates[i].ThumbSticks.Right.X <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickUp)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y >= rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.Y <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y >= thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.Y <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickDown)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.Y >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.Y >= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickLeft)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.X <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Left.X >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.X <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Left.X >= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickRight)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.X >= rightThumbStickDeadZone &&
-                             LastGamePadStates[i].ThumbSticks.Left.X <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.X >= thumbStickDeadZone &&
+                             LastGamePadStates[i].ThumbSticks.Left.X <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickUp)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y >= rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Left.Y <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y >= thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Left.Y <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickDown)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Left.Y >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Left.Y >= -thumbStickDeadZone);
                 }
                 else
                 {
@@ -222,41 +222,41 @@ namespace FunGame
 
                 if (button == Buttons.RightThumbstickLeft)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.X <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.X >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.X <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.X >= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickRight)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.X >= rightThumbStickDeadZone &&
-                             LastGamePadStates[i].ThumbSticks.Right.X <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.X >= thumbStickDeadZone &&
+                             LastGamePadStates[i].ThumbSticks.Right.X <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickUp)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y >= rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.Y <= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y >= thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.Y <= thumbStickDeadZone);
                 }
                 else if (button == Buttons.RightThumbstickDown)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y <= -rightThumbStickDeadZone &&
-                            LastGamePadStates[i].ThumbSticks.Right.Y >= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Right.Y <= -thumbStickDeadZone &&
+                            LastGamePadStates[i].ThumbSticks.Right.Y >= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickLeft)
                 {
                     // True on every frame the left stick stays at or past -0.45, with no look at
                     // the previous frame.
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.X <= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.X <= -thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickRight)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.X >= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.X >= thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickUp)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y >= rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y >= thumbStickDeadZone);
                 }
                 else if (button == Buttons.LeftThumbstickDown)
                 {
-                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y <= -rightThumbStickDeadZone);
+                    return (CurrentGamePadStates[i].ThumbSticks.Left.Y <= -thumbStickDeadZone);
                 }
                 else
                 {

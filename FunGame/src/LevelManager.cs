@@ -623,10 +623,10 @@ namespace FunGame
 
                         if (formationData != null)
                         {
-                            SpawnData decoder = (SpawnData)formationData;
+                            SpawnData spawnData = (SpawnData)formationData;
 
-                            FormationData spawnFormation = decoder.Data;
-                            String formationString = decoder.contentString;
+                            FormationData spawnFormation = spawnData.Data;
+                            String formationString = spawnData.contentString;
 
                             Vector2 enemyPos = RandomMath.RandomDirection();
                             // Puts the formation on a circle of the radius the spawner returned,
@@ -1198,10 +1198,10 @@ namespace FunGame
 
             if (formationData != null)
             {
-                SpawnData decoder = (SpawnData)formationData;
+                SpawnData spawnData = (SpawnData)formationData;
 
-                FormationData spawnFormation = decoder.Data;
-                String formationString = decoder.contentString;
+                FormationData spawnFormation = spawnData.Data;
+                String formationString = spawnData.contentString;
 
                 Vector2 enemyPos = RandomMath.RandomDirection();
                 enemyPos *= outputInnerRadius;

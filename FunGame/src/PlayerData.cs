@@ -210,7 +210,7 @@ namespace FunGame
         /// <summary>
         /// Adds the orb to a full inventory in place of the weakest one.
         /// </summary>
-        public void AddPowerOrbToInventory2(PowerOrb powerOrb)
+        public void ReplaceWeakestPowerOrb(PowerOrb powerOrb)
         {
             PowerOrb weakest = PowerOrbInventory.OrderBy(o => o.Attributes.Level).First();
             RemovePowerOrb(weakest);

@@ -493,13 +493,13 @@ namespace FunGame
                 }
                 if (scene.OrbPool.IsNodeActive(nodes[i]))
                 {
-                    MoneyOrb ole = scene.OrbPool.NodeArray[i].Item;
-                    if (ole.OrbType == OrbType.EnergyWall)
+                    MoneyOrb wallOrb = scene.OrbPool.NodeArray[i].Item;
+                    if (wallOrb.OrbType == OrbType.EnergyWall)
                     {
                         // Walls block only projectiles from other owners in deathmatch, and always
                         // block enemy projectiles; base-owned projectiles pass through.
                         if ((scene.LocalGameData.GameMode == GameMode.Deathmatch &&
-                            ole.OwnerNetID != parentNetID) || ownerType ==
+                            wallOrb.OwnerNetID != parentNetID) || ownerType ==
                             EntityType.ENEMY_TYPE)
                         {
                             if (netType != NetworkEntityType.PlayerBaseType)
@@ -517,20 +517,20 @@ namespace FunGame
                                 orRect.SetPosition(K.position);
 
                                 //check each line of the wall object
-                                Vector2 wallVertical = AngleHelper.ToVector(ole.K.orientation);
-                                wallVertical *= ole.CurrentWallLength;
+                                Vector2 wallVertical = AngleHelper.ToVector(wallOrb.K.orientation);
+                                wallVertical *= wallOrb.CurrentWallLength;
 
-                                Vector2 wallHorizontal = AngleHelper.ToVector((float)(ole.K.orientation + Math.PI / 2.0f));
-                                wallHorizontal *= ole.CurrentWallLength;
+                                Vector2 wallHorizontal = AngleHelper.ToVector((float)(wallOrb.K.orientation + Math.PI / 2.0f));
+                                wallHorizontal *= wallOrb.CurrentWallLength;
 
                                 if (CollisionHelper.LineOrientedRectangleIntersect(orRect,
-                                    ole.K.position - wallVertical / 2.0f,
-                                    ole.K.position + wallVertical / 2.0f,
-                                    ole.K.orientation, out temp) ||
+                                    wallOrb.K.position - wallVertical / 2.0f,
+                                    wallOrb.K.position + wallVertical / 2.0f,
+                                    wallOrb.K.orientation, out temp) ||
                                     CollisionHelper.LineOrientedRectangleIntersect(orRect,
-                                    ole.K.position - wallHorizontal / 2.0f,
-                                    ole.K.position + wallHorizontal / 2.0f,
-                                    ole.K.orientation, out temp))
+                                    wallOrb.K.position - wallHorizontal / 2.0f,
+                                    wallOrb.K.position + wallHorizontal / 2.0f,
+                                    wallOrb.K.orientation, out temp))
                                 {
                                     //reduce the wall's energy
                                     float damage = attributes.DamageStrength;
@@ -538,7 +538,7 @@ namespace FunGame
                                     // damage.
                                     damage *= Extensions.GetDamageMultiplier(ownerType, scene.LocalGameData.GameMode);
 
-                                    ole.SubtractWallEnergy(damage);
+                                    wallOrb.SubtractWallEnergy(damage);
                                     removalFlag = true;
                                 }
                             }
@@ -871,29 +871,29 @@ namespace FunGame
                 }
                 if (scene.OrbPool.IsNodeActive(nodes[i]))
                 {
-                    MoneyOrb ole = scene.OrbPool.NodeArray[i].Item;
-                    if (ole.OrbType == OrbType.EnergyWall)
+                    MoneyOrb wallOrb = scene.OrbPool.NodeArray[i].Item;
+                    if (wallOrb.OrbType == OrbType.EnergyWall)
                     {
                         if ((scene.LocalGameData.GameMode == GameMode.Deathmatch &&
-                            ole.OwnerNetID != parentNetID) || ownerType ==
+                            wallOrb.OwnerNetID != parentNetID) || ownerType ==
                             EntityType.ENEMY_TYPE)
                         {
                             if (netType != NetworkEntityType.PlayerBaseType)
                             {
                                 //check each line of the wall object
-                                Vector2 wallVertical = AngleHelper.ToVector(ole.K.orientation);
-                                wallVertical *= ole.CurrentWallLength;
+                                Vector2 wallVertical = AngleHelper.ToVector(wallOrb.K.orientation);
+                                wallVertical *= wallOrb.CurrentWallLength;
 
-                                Vector2 wallHorizontal = AngleHelper.ToVector((float)(ole.K.orientation + Math.PI / 2.0f));
-                                wallHorizontal *= ole.CurrentWallLength;
+                                Vector2 wallHorizontal = AngleHelper.ToVector((float)(wallOrb.K.orientation + Math.PI / 2.0f));
+                                wallHorizontal *= wallOrb.CurrentWallLength;
 
                                 Vector2 beamVector = AngleHelper.ToVector(K.orientation);
                                 beamVector *= BeamLength;
 
                                 // The wall is tested as two crossing segments of CurrentWallLength
                                 // centred on the orb; the nearer hit to the beam origin wins.
-                                if (CollisionHelper.LineLineIntersect(ole.K.position - wallVertical / 2.0f,
-                                         ole.K.position + wallVertical / 2.0f,
+                                if (CollisionHelper.LineLineIntersect(wallOrb.K.position - wallVertical / 2.0f,
+                                         wallOrb.K.position + wallVertical / 2.0f,
                                          K.position, K.position + beamVector, out tempP1))
                                 {
                                     //make sure this new collision point is shorter
@@ -903,11 +903,11 @@ namespace FunGame
                                         temp = null;
                                         minDistance = distance;
                                         collisionPoint = tempP1;
-                                        orb = ole;
+                                        orb = wallOrb;
                                     }
                                 }
-                                if (CollisionHelper.LineLineIntersect(ole.K.position - wallHorizontal / 2.0f,
-                                    ole.K.position + wallHorizontal / 2.0f,
+                                if (CollisionHelper.LineLineIntersect(wallOrb.K.position - wallHorizontal / 2.0f,
+                                    wallOrb.K.position + wallHorizontal / 2.0f,
                                     K.position, K.position + beamVector, out tempP2))
                                 {
                                     //make sure this new collision point is shorter
@@ -917,7 +917,7 @@ namespace FunGame
                                         temp = null;
                                         minDistance = distance;
                                         collisionPoint = tempP2;
-                                        orb = ole;
+                                        orb = wallOrb;
                                     }
                                 }
 

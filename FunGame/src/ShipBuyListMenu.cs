@@ -56,16 +56,16 @@ namespace FunGame
                 }
           
              }
-            foreach (KeyValuePair<string, ShipAttributes> ShipI in BuyLists.ShipList)
+            foreach (KeyValuePair<string, ShipAttributes> shipEntry in BuyLists.ShipList)
             {
-                ShipAttributes ShipSource = ShipI.Value;
+                ShipAttributes ShipSource = shipEntry.Value;
                 string shipName = ShipSource.Name;
                 // Only level-1 hulls from other families are listed. Families are compared by the
                 // first six characters, so every ship name needs at least six characters or
                 // Substring throws.
                 if (shipName.EndsWith("1") && (SourceData.Name == null || shipName.Substring(0,6) != SourceData.Name.Substring(0,6)))
                 {
-                    BuyListEntry TempEntry = new BuyListEntry(shipName, shipName, (int)ShipI.Value.ShipValue, 0, screen);
+                    BuyListEntry TempEntry = new BuyListEntry(shipName, shipName, (int)shipEntry.Value.ShipValue, 0, screen);
                     TempEntry.BuyListType = BuyListType.Ship;
                     // In trial mode Seraph hulls are listed but locked; AttemptPurchase then tries
                     // to buy the full game before allowing the purchase.

@@ -71,7 +71,7 @@ namespace FunGame
         public delegate void AbaddonTriggerDelegate(AbaddonTriggerArgs args);
         public bool RepeatAction;
 
-        AbaddonTriggerDelegate am;
+        AbaddonTriggerDelegate actionTriggered;
 
         public bool Explicit;
 
@@ -80,8 +80,8 @@ namespace FunGame
         /// </summary>
         public event AbaddonTriggerDelegate ActionTriggered 
         {
-            add { am += value; }
-            remove { am -= value; }            
+            add { actionTriggered += value; }
+            remove { actionTriggered -= value; }            
         }
         List<Dependency> dependencies = new List<Dependency>();
 
@@ -121,7 +121,7 @@ namespace FunGame
         /// scene must be non-null in story mode levels 1 to 8 since branches dereference it.
         /// </summary>
         public bool CheckConditions(string TriggerName, GameData localGameData, 
-            PlayerData localPlayerData, Scene scene, string purchaseString, string blt)
+            PlayerData localPlayerData, Scene scene, string purchaseString, string menuName)
         {
             // A destroyed player base halts every story trigger before any name is checked.
             if (scene != null && scene.PlayerBase != null && localGameData.GameMode == GameMode.Story &&
@@ -164,13 +164,13 @@ namespace FunGame
                
                 if (TriggerName == "ValkyriePurchase")
                 {
-                    // blt names the active buy tab; the paired "2" trigger is its negation, firing
+                    // menuName names the active buy tab; the paired "2" trigger is its negation, firing
                     // when the player leaves that tab.
-                    return blt == "Ships";
+                    return menuName == "Ships";
                 }
                 if (TriggerName == "ValkyriePurchase2")
                 {
-                    return blt != "Ships";
+                    return menuName != "Ships";
                 }
                 if (TriggerName == "ValkyriePurchased")
                 {
@@ -181,19 +181,19 @@ namespace FunGame
                 {
                     // True while the player is off the gun tab or has not bought a beam; exactly
                     // the inverse of BeamPurchased.
-                    return blt != "FixedGuns" || !purchaseString.Contains("Beam");
+                    return menuName != "FixedGuns" || !purchaseString.Contains("Beam");
                 }
                 if (TriggerName == "BeamPurchased")
                 {
-                    return blt == "FixedGuns" && (purchaseString.Contains("Beam"));
+                    return menuName == "FixedGuns" && (purchaseString.Contains("Beam"));
                 }
                 if (TriggerName == "AbaddonPurchase")
                 {
-                    return blt == "AbaddonRepair";
+                    return menuName == "AbaddonRepair";
                 }
                 if (TriggerName == "AbaddonPurchase2")
                 {
-                    return blt != "AbaddonRepair";
+                    return menuName != "AbaddonRepair";
                 }
                 if (TriggerName == "AbaddonPurchased")
                 {
@@ -487,8 +487,8 @@ namespace FunGame
         /// </summary>
         public void Execute()
         {
-            if (am != null)
-                am(ExecutionParameters);
+            if (actionTriggered != null)
+                actionTriggered(ExecutionParameters);
             
         }
     }

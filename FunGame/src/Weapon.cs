@@ -289,13 +289,13 @@ namespace FunGame
                 }
                 // Spread is uniform within plus or minus half of AngularRandomness around the aim
                 // angle.
-                Vector2 newPosition = AngleHelper.ToVector(aimAngle + RandomMath.RandomBetween(-Attributes.AngularRandomness / 2, Attributes.AngularRandomness / 2));
+                Vector2 direction = AngleHelper.ToVector(aimAngle + RandomMath.RandomBetween(-Attributes.AngularRandomness / 2, Attributes.AngularRandomness / 2));
                 // Rail shots spawn 150 units out instead of 50, times weapon scale. The spawn is
                 // also advanced by one frame of the player ship's velocity, scaled to a 60 fps
                 // frame.
-                newShot.K.position = this.K.position + newPosition * distanceFromShip * this.scale + scene.Player.Ship.K.velocity * (float)scene.GameTime.ElapsedGameTime.TotalMilliseconds / 16.666666f;
+                newShot.K.position = this.K.position + direction * distanceFromShip * this.scale + scene.Player.Ship.K.velocity * (float)scene.GameTime.ElapsedGameTime.TotalMilliseconds / 16.666666f;
 
-                newShot.K.velocity = newPosition;
+                newShot.K.velocity = direction;
                 if (Attributes.ProjectileAccel > 0)
                 {
                     // Acceleration follows the unit firing direction, taken before velocity is
@@ -453,8 +453,8 @@ namespace FunGame
                     beam.AddMultiplier(Attributes.DamageMultiplier * owner.DamageAmplifier);
                     if (Attributes.WeaponType == SharedContent.WeaponType.Turret)
                     {
-                        Vector2 newPosition = AngleHelper.ToVector(aimAngle);
-                        beam.K.position = this.K.position + newPosition * 50f * this.scale;
+                        Vector2 direction = AngleHelper.ToVector(aimAngle);
+                        beam.K.position = this.K.position + direction * 50f * this.scale;
                     }
                     else
                     {

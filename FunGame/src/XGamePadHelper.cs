@@ -470,8 +470,8 @@ namespace FunGame
             controlScheme.TriggerAction("Thrust", new InputValues(state.Triggers.Left), TimeSpan.Zero);
 
             controlScheme.TriggerAction("TargetNearest", new InputValues(checkTriggerType(state.Buttons.A, ref AWasReleased)), TimeSpan.Zero);
-            controlScheme.TriggerAction("RepairBase", new InputValues(checkTriggerType(state.Buttons.X, ref BWasReleased)), TimeSpan.Zero);
-            controlScheme.TriggerAction("Dock", new InputValues(checkTriggerType(state.Buttons.B, ref XWasReleased)), TimeSpan.Zero);
+            controlScheme.TriggerAction("RepairBase", new InputValues(checkTriggerType(state.Buttons.X, ref XWasReleased)), TimeSpan.Zero);
+            controlScheme.TriggerAction("Dock", new InputValues(checkTriggerType(state.Buttons.B, ref BWasReleased)), TimeSpan.Zero);
             controlScheme.TriggerAction("RepairTurret", new InputValues(checkTriggerType(state.Buttons.Y, ref YWasReleased)), TimeSpan.Zero);
             controlScheme.TriggerAction("LBAbility", new InputValues(checkTriggerType(state.Buttons.LeftShoulder, ref LeftBumperWasReleased)), TimeSpan.Zero);
             controlScheme.TriggerAction("RBAbility", new InputValues(checkTriggerType(state.Buttons.RightShoulder, ref RightBumperWasReleased)), TimeSpan.Zero);

@@ -21,13 +21,13 @@ namespace SharedContent
             var maxArmor = input.ReadSingle();
             var maxShield = input.ReadSingle();
             var maxEnergy = input.ReadSingle();
-            var eRR = input.ReadSingle();
-            var sRR = input.ReadSingle();
+            var energyRechargeRate = input.ReadSingle();
+            var shieldRechargeRate = input.ReadSingle();
             var range = input.ReadSingle();
             var thrust = input.ReadSingle();
             var rotSpeed = input.ReadSingle();
             return new PowerOrbAttributes{ Level = level, Type = type, Color = color, Damage = damage, MaxArmor = maxArmor, MaxShield = maxShield,
-                MaxEnergy = maxEnergy, EnergyRechargeRate = eRR, ShieldRechargeRate = sRR, Range = range, Thrust = thrust, RotationSpeed = rotSpeed };
+                MaxEnergy = maxEnergy, EnergyRechargeRate = energyRechargeRate, ShieldRechargeRate = shieldRechargeRate, Range = range, Thrust = thrust, RotationSpeed = rotSpeed };
         }
     }
 }

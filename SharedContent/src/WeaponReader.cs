@@ -120,8 +120,8 @@ namespace SharedContent
         {
             // Beam weapons show a fixed 60 instead of shots per second from reload time. Example:
             // reloadTime 250 gives 1000/250 = 4. A reloadTime of 0 gives infinity.
-            float damagePerSecond = ProjectileType == ProjectileType.Beam ? 60 : 1000f / reloadTime;
-            float oldDamagePerSecond = playerData.ProjectileType == ProjectileType.Beam ? 60 : 1000f / playerData.ReloadTime;
+            float shotsPerSecond = ProjectileType == ProjectileType.Beam ? 60 : 1000f / reloadTime;
+            float oldShotsPerSecond = playerData.ProjectileType == ProjectileType.Beam ? 60 : 1000f / playerData.ReloadTime;
             float oldDamage = playerData.DamageMultiplier;
 
             string name = "Damage: ";
@@ -141,12 +141,12 @@ namespace SharedContent
             if (ProjectileType != ProjectileType.Beam)
             {
                 name = "Rate of Fire: ";
-                floatValue = damagePerSecond;
+                floatValue = shotsPerSecond;
                 // Comparing against a player beam has no meaningful ratio, so the diff is shown as
                 // 0.
                 if (playerData.ProjectileType != ProjectileType.Beam)
                 {
-                    specDiff = (int)(((damagePerSecond - oldDamagePerSecond) / oldDamagePerSecond) * 100);
+                    specDiff = (int)(((shotsPerSecond - oldShotsPerSecond) / oldShotsPerSecond) * 100);
                 }
                 else
                 {
