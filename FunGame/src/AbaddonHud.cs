@@ -510,12 +510,9 @@ namespace FunGame
         /// </summary>
         public byte ReturnAlphaDistance(float distance, float minDistance)
         {
-            byte b = 0;
-            float numb = MathHelper.Clamp(1-(distance/ArrowMaxDistance) , 0.2f, 0.8f);
+            float alphaFraction = MathHelper.Clamp(1-(distance/ArrowMaxDistance) , 0.2f, 0.8f);
 
-            b = (byte)(255 * (numb));
-
-            return b;
+            return (byte)(255 * alphaFraction);
         }
 
         /// <summary>
@@ -706,10 +703,9 @@ namespace FunGame
                     }
 
                     Color controllerColor = Color.White;
-                    Color toWhite = no.Color;
                     // The icon takes only its alpha from the notification colour, so a fading note
                     // fades its icon as well.
-                    controllerColor.A = toWhite.A;
+                    controllerColor.A = no.Color.A;
                     Vector2 controllerOrigin = lineHeight;
                     if (controllerButton != null)
                     {
@@ -975,8 +971,8 @@ namespace FunGame
                     {
                         // Source rectangles start at Width - length, so each bar empties from the
                         // left. For example, a 100 px bar at 40% draws x = 60 to 100.
-                        int shieldLength = (int)(shieldBar.Width * s.Shields / (float)s.MaxShield);
-                        int armorLength = (int)(armorBar.Width * s.Armor / (float)s.MaxArmor);
+                        int shieldLength = (int)(shieldBar.Width * s.Shields / s.MaxShield);
+                        int armorLength = (int)(armorBar.Width * s.Armor / s.MaxArmor);
                         Vector2 barOrigin = new Vector2(armorBar.Width / 2, armorBar.Height / 2);
                         float barScale = 0.5f;
                         float barSpacing = 1;
@@ -1002,8 +998,8 @@ namespace FunGame
                         // the local player's own.
                         if (s != scene.Player.Ship && !s.Removable)
                         {
-                            int shieldLength = (int)(shieldBar.Width * s.Shields / (float)s.MaxShield);
-                            int armorLength = (int)(armorBar.Width * s.Armor / (float)s.MaxArmor);
+                            int shieldLength = (int)(shieldBar.Width * s.Shields / s.MaxShield);
+                            int armorLength = (int)(armorBar.Width * s.Armor / s.MaxArmor);
                             Vector2 barOrigin = new Vector2(armorBar.Width / 2, armorBar.Height / 2);
                             float barScale = 0.5f;
                             float barSpacing = 1;
@@ -1032,8 +1028,8 @@ namespace FunGame
 
             if (scene.AlliedStation.Created && !scene.AlliedStation.Destroyed)
             {
-                int shieldLength = (int)(shieldBar.Width * scene.AlliedStation.Ship.Shields / (float)scene.AlliedStation.Ship.MaxShield);
-                int armorLength = (int)(armorBar.Width * scene.AlliedStation.Ship.Armor / (float)scene.AlliedStation.Ship.MaxArmor);
+                int shieldLength = (int)(shieldBar.Width * scene.AlliedStation.Ship.Shields / scene.AlliedStation.Ship.MaxShield);
+                int armorLength = (int)(armorBar.Width * scene.AlliedStation.Ship.Armor / scene.AlliedStation.Ship.MaxArmor);
                 Vector2 barOrigin = new Vector2(armorBar.Width / 2, armorBar.Height / 2);
                 float barScale = 0.5f;
                 float barSpacing = 1;
@@ -1090,8 +1086,8 @@ namespace FunGame
                     spriteBatch.Draw(stationInfo, stationInfoPosition, null, Color.White, 0, stationOrigin, 1, SpriteEffects.None, 1);
                 }
 
-                int currentArmorLength = (int)(armorTexture.Width * p.Ship.Armor / (float)p.Ship.MaxArmor);
-                int currentEnergyLength = (int)(energyTexture.Width * p.Ship.Energy / (float)p.Ship.MaxEnergy);
+                int currentArmorLength = (int)(armorTexture.Width * p.Ship.Armor / p.Ship.MaxArmor);
+                int currentEnergyLength = (int)(energyTexture.Width * p.Ship.Energy / p.Ship.MaxEnergy);
                 Color adjustAbaddon = Color.Cyan;
                 Texture2D currentFrame = frameTexture;
                 Texture2D currentShadow = dropshadowTexture;
@@ -1929,7 +1925,7 @@ namespace FunGame
             {
                 // Volume rises as health falls. A ratio of 1 (right at the threshold) gives 0.5,
                 // and a ratio of 0.5 or less gives full volume.
-                float soundPercent = 1.5f - (float)(scene.Player.Ship.Armor + scene.Player.Ship.Shields) / (float)(scene.Player.Ship.MaxArmor * 0.4f);
+                float soundPercent = 1.5f - (scene.Player.Ship.Armor + scene.Player.Ship.Shields) / (scene.Player.Ship.MaxArmor * 0.4f);
                 soundPercent = MathHelper.Clamp(soundPercent, 0, 1);
 
                 if (alarmSoundEffectIndex < 0)

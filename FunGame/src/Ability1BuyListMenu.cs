@@ -53,7 +53,7 @@ namespace FunGame {
 
         public override void Draw(GameTime gameTime) {
             // Assumes at least one entry; an empty list would make this index fail.
-            buyPicture.Texture = Icons.GetAbilityIconTexture(Abilities.GetAbilityType(menuEntries[(int)selectedMenuEntry].Name));
+            buyPicture.Texture = Icons.GetAbilityIconTexture(Abilities.GetAbilityType(menuEntries[selectedMenuEntry].Name));
             buyPicture.Size = new Vector2(100, 100);
 
             base.Draw(gameTime);
@@ -65,14 +65,14 @@ namespace FunGame {
         public override void GetSpecs() {
             base.GetSpecs();
 
-            Abilities.GetSpecifications(Abilities.GetAbilityType(menuEntries[(int)selectedMenuEntry].Name),
+            Abilities.GetSpecifications(Abilities.GetAbilityType(menuEntries[selectedMenuEntry].Name),
                                         screen.ScreenManager.LocalPlayerData.Ability1,
                                         specNames,
                                         floatSpecValues,
                                         specDiffs,
                                         specUnits);
 
-            desLabel.LabelString = Abilities.GetAbilityDescription(Abilities.GetAbilityType(menuEntries[(int)selectedMenuEntry].Name));
+            desLabel.LabelString = Abilities.GetAbilityDescription(Abilities.GetAbilityType(menuEntries[selectedMenuEntry].Name));
             desLabel.LineWidth = 400;
         }
 
@@ -80,7 +80,7 @@ namespace FunGame {
             base.AttemptPurchase(playerIndex);
 
             // If not enough to purchase game, handle it
-            if (menuEntries[(int)selectedMenuEntry].Locked == true) {
+            if (menuEntries[selectedMenuEntry].Locked == true) {
                 if (screen.ScreenManager.PurchaseGame(playerIndex, ref pf) == false) {
                     PurchaseFail(playerIndex, FailReason.NotEnoughCash);
                     return;
@@ -91,7 +91,7 @@ namespace FunGame {
                 // Until the first tutorial Guardian is bought, only entries named with "Guardian"
                 // can be bought. Any other choice shows the guardian hint for GuardianDisplayTime.
                 if (!screen.ScreenManager.LocalGameData.FirstTutorialGuardianPurchased) {
-                    if (!menuEntries[(int)selectedMenuEntry].Name.Contains("Guardian")) {
+                    if (!menuEntries[selectedMenuEntry].Name.Contains("Guardian")) {
                         PurchaseFail(playerIndex, FailReason.NotEnoughCash);
                         CurrentGuardianTime = GuardianDisplayTime;
                         return;
@@ -102,7 +102,7 @@ namespace FunGame {
             // The equipped ability's full cost counts toward the price: cost 500, equipped worth
             // 200, cash 300 gives 500 >= 500, so it succeeds. A failure already flagged in
             // PurchaseFailed blocks it anyway.
-            if (((Abilities.GetAbilityCost(screen.ScreenManager.LocalPlayerData.Ability1) / 1) + screen.ScreenManager.LocalPlayerData.CurrentCash) >= menuEntries[(int)selectedMenuEntry].Cost && PurchaseFailed == false) {
+            if (((Abilities.GetAbilityCost(screen.ScreenManager.LocalPlayerData.Ability1) / 1) + screen.ScreenManager.LocalPlayerData.CurrentCash) >= menuEntries[selectedMenuEntry].Cost && PurchaseFailed == false) {
                 Purchase(playerIndex);    // Successful purchase
             } else {
                 PurchaseFail(playerIndex, FailReason.NotEnoughCash);     // Not enough money
@@ -112,11 +112,11 @@ namespace FunGame {
         public override void Purchase(PlayerIndex playerIndex) {
             // Price minus trade-in: 500 - 200 deducts 300. A cheaper pick makes netCost negative
             // and adds cash.
-            netCost = menuEntries[(int)selectedMenuEntry].Cost - (Abilities.GetAbilityCost(screen.ScreenManager.LocalPlayerData.Ability1) / 1);
+            netCost = menuEntries[selectedMenuEntry].Cost - (Abilities.GetAbilityCost(screen.ScreenManager.LocalPlayerData.Ability1) / 1);
             screen.ScreenManager.LocalPlayerData.CurrentCash -= netCost;
 
             // Set ability
-            screen.ScreenManager.LocalPlayerData.Ability1 = Abilities.GetAbilityType(menuEntries[(int)selectedMenuEntry].Name);
+            screen.ScreenManager.LocalPlayerData.Ability1 = Abilities.GetAbilityType(menuEntries[selectedMenuEntry].Name);
 
             // Sound
             base.Purchase(playerIndex);

@@ -119,10 +119,9 @@ namespace FunGame
                         radius *= 1.5f;
                     }
                     Vector2 randomDirection = RandomMath.RandomDirection() * radius;
-                    Vector2 randomDirectionCopy = randomDirection;
                     // Particles start on a ring around the camera and fly outward, pushed further
                     // along the camera's movement.
-                    scene.AuraParticles.AddParticle(new Vector3(Scene.camera.K.position + randomDirection, 0), new Vector3(randomDirectionCopy + direction * 10, 0) * 6);
+                    scene.AuraParticles.AddParticle(new Vector3(Scene.camera.K.position + randomDirection, 0), new Vector3(randomDirection + direction * 10, 0) * 6);
                 }
 
                 if (Scene.camera.HasArrived())
@@ -197,8 +196,8 @@ namespace FunGame
 
                         obj.SourceRectangle = new Rectangle((frame % 4) * obj.Texture.Width / 4,
                                                             (frame / 4) * obj.Texture.Height / 4,
-                                                            (int)obj.Texture.Width / 4,
-                                                            (int)obj.Texture.Height / 4);
+                                                            obj.Texture.Width / 4,
+                                                            obj.Texture.Height / 4);
                     }
 
                 }

@@ -54,7 +54,7 @@ namespace FunGame
             // then select the point closest to point A, if there are multiple intersection points
             if (CollisionHelper.LineLineIntersect(a, b, v1, v2, out closestPoint))
             {
-                float distance = (float)Vector2.DistanceSquared(a, closestPoint);
+                float distance = Vector2.DistanceSquared(a, closestPoint);
                 if (distance < closestDistance)
                 {
                     closestDistance = distance;
@@ -65,7 +65,7 @@ namespace FunGame
 
             if (CollisionHelper.LineLineIntersect(a, b, v2, v3, out closestPoint))
             {
-                float distance = (float)Vector2.DistanceSquared(a, closestPoint);
+                float distance = Vector2.DistanceSquared(a, closestPoint);
                 if (distance < closestDistance)
                 {
                     closestDistance = distance;
@@ -76,7 +76,7 @@ namespace FunGame
 
             if (CollisionHelper.LineLineIntersect(a, b, v3, v4, out closestPoint))
             {
-                float distance = (float)Vector2.DistanceSquared(a, closestPoint);
+                float distance = Vector2.DistanceSquared(a, closestPoint);
                 if (distance < closestDistance)
                 {
                     closestDistance = distance;
@@ -87,7 +87,7 @@ namespace FunGame
 
             if (CollisionHelper.LineLineIntersect(a, b, v4, v1, out closestPoint))
             {
-                float distance = (float)Vector2.DistanceSquared(a, closestPoint);
+                float distance = Vector2.DistanceSquared(a, closestPoint);
                 if (distance < closestDistance)
                 {
                     closestDistance = distance;

@@ -62,7 +62,7 @@ namespace FunGame
 
         public override void Draw(GameTime gameTime)
         {
-            var color = new Color((byte)TransitionAlpha, (byte)TransitionAlpha, (byte)TransitionAlpha, TransitionAlpha);
+            var color = new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha, TransitionAlpha);
             var spriteBatch = ScreenManager.SpriteBatch;
             // The curve runs backwards in time. At activeTime 0.01 it samples near 1 (about -4000,
             // far off the left edge). At 0.875 it samples 0.125 (+50, a small overshoot). From

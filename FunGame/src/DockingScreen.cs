@@ -405,14 +405,13 @@ namespace FunGame
 
 
             // The armour frame and bar are centred horizontally on the screen.
-            float width = (float)ScreenManager.centerOfScreen.X;
 
             // health goes here
             if (gameScene.PlayerBase != null && !gameScene.PlayerBase.Destroyed)
             {
                 // The source rectangle crops the bar to the armour fraction. A 400 px bar at 50 of
                 // 100 armour shows 200 px, which is then scaled by 0.75 about its top centre.
-                spriteBatch.Draw(abaddonArmorBar, new Vector2(width, 46),
+                spriteBatch.Draw(abaddonArmorBar, new Vector2(ScreenManager.centerOfScreen.X, 46),
                     new Rectangle(0, 0, (int)(abaddonArmorBar.Width * (this.gameScene.PlayerBase.Ship.Armor / this.gameScene.PlayerBase.Ship.Attributes.MaxArmor)), abaddonArmorBar.Height),
                     Color.Cyan, 0, new Vector2(abaddonArmorBar.Width / 2, 0),
                     0.75f, SpriteEffects.None, 1.0f);

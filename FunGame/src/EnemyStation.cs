@@ -276,7 +276,7 @@ namespace FunGame {
             }
 
             // Distance 1200 at speed 10 gives 120, cut to 80.
-            float timeToWait = (float)(differenceLength / predictSpeed);
+            float timeToWait = differenceLength / predictSpeed;
             if (timeToWait > 80.0f) {
                 timeToWait = 80.0f;
             }
@@ -295,7 +295,7 @@ namespace FunGame {
         /// remote gamer and sends it reliably to that gamer alone.
         /// </summary>
         public void WriteInitialPacket(PacketWriter packetWriter) {
-            LocalNetworkGamer lp = (LocalNetworkGamer)scene.NetworkSession.LocalGamers[0];
+            LocalNetworkGamer lp = scene.NetworkSession.LocalGamers[0];
             scene.NetworkShips.HostAddNPCShip(centerShip);
             for (int i = 0; i < 4; ++i) {
                 if (partShip[i] != null) {
@@ -331,7 +331,7 @@ namespace FunGame {
         }
 
         public void WriteExistingPacket(PacketWriter packetWriter, byte id) {
-            LocalNetworkGamer lp = (LocalNetworkGamer)scene.NetworkSession.LocalGamers[0];
+            LocalNetworkGamer lp = scene.NetworkSession.LocalGamers[0];
             NetworkGamer networkGamer = scene.NetworkSession.FindGamerById(id);
             // An unknown gamer id sends nothing.
             if (networkGamer == null) {
@@ -404,7 +404,7 @@ namespace FunGame {
                 return pursueEntity;
             }
 
-            float timeToWait = (float)(differenceLength / predictSpeed);
+            float timeToWait = differenceLength / predictSpeed;
             Vector2 speed = target.K.velocity;
             if (useRelativeSpeed) {
                 speed -= ship.K.velocity;

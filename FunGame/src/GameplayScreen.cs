@@ -538,7 +538,7 @@ namespace FunGame
         public void ReadAnglePacket()
         {
             ScreenManager.LocalGameData.CurrentLevelAngle = packetReader.ReadSingle();
-            ScreenManager.LocalGameData.CurrentLevel = (int)packetReader.ReadInt32();
+            ScreenManager.LocalGameData.CurrentLevel = packetReader.ReadInt32();
             packetWriter.Write((byte)PacketType.AngleRecievedPacked);
             packetWriter.Write(networkSession.LocalGamers[0].Id);
             packetWriter.Write(gameInProgress);

@@ -751,11 +751,10 @@ namespace FunGame
         public void SpawnSpecificFormation(string formationString, Vector2 position)
         {
             SharedContent.FormationData spawnFormation = Scene.content.Load<SharedContent.FormationData>(formationString);
-            String formStringTmp = formationString;
 
             // The position is in level space and is turned by randomAngle like the other level
             // positions.
-            CreateFormation(spawnFormation, formStringTmp, Extensions.Rotate(position, randomAngle), false, scene.NetworkSession);
+            CreateFormation(spawnFormation, formationString, Extensions.Rotate(position, randomAngle), false, scene.NetworkSession);
         }
 
         /// <summary>
@@ -776,9 +775,8 @@ namespace FunGame
                             Vector2 position = scene.EnemyShips[0].K.position;
 
                             SharedContent.FormationData spawnFormation = Scene.content.Load<SharedContent.FormationData>(formationString);
-                            String formStringTmp = formationString;
 
-                            CreateFormationNoWarp(spawnFormation, formStringTmp, position, false, scene.NetworkSession);
+                            CreateFormationNoWarp(spawnFormation, formationString, position, false, scene.NetworkSession);
                         }
                     }
                 }

@@ -357,7 +357,7 @@ namespace FunGame
                     {
                         // The mode cycles 0, 1, 2, 3, 4 and then wraps to 0; an unset property
                         // also becomes 0.
-                        if (((int?)networkSession.SessionProperties[(int)SessionProperty.GameMode] >= 4) || ((int?)networkSession.SessionProperties[(int)SessionProperty.GameMode] == null))
+                        if ((networkSession.SessionProperties[(int)SessionProperty.GameMode] >= 4) || (networkSession.SessionProperties[(int)SessionProperty.GameMode] == null))
                         {
                             networkSession.SessionProperties[(int)SessionProperty.GameMode] = 0;
                         }

@@ -275,7 +275,7 @@ namespace FunGame
                 Color tempColor;
                 tempColor = iguiColor;
                 // Spinners are drawn at most half-transparent, with alpha capped at 126.
-                tempColor.A = (byte)Math.Min(iguiColor.A, (byte)126);
+                tempColor.A = Math.Min(iguiColor.A, (byte)126);
                 this.ScreenManager.SpriteBatch.Draw(spinner, new Vector2(rectanglePosition.X, rectanglePosition.Y) + new Vector2(428.5f, 300.44f), null, tempColor, orientation, new Vector2(spinner.Width + 1, spinner.Height + 1) / 2, .401f, SpriteEffects.None, 0f);
                 // The second spinner turns twice as fast in the opposite direction, offset by a
                 // quarter turn.

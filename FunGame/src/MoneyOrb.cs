@@ -123,7 +123,7 @@ namespace FunGame
 			this.ownerType = ownerType;
 			// Offsets depth by owner ID so walls from different owners sort in a fixed order. For
 			// example, ID 3 gives 0.99903.
-			layerDepth = 0.999f + (float)(.00001f * ownerNetId);
+			layerDepth = 0.999f + .00001f * ownerNetId;
 		}
 		public void InitializeGravityWell(float energy, float radius, Scene scene, EntityType ownerType, NetworkEntityType ownerNetType, int ownerNetId)
 		{

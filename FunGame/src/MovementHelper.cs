@@ -55,10 +55,8 @@ namespace FunGame
             // will be after that time.
             float time = distance / ship.Speed;
 
-            Vector2 seekPosition = new Vector2();
-            seekPosition = entity.K.position;
-            Vector2 entityVelocity = entity.K.velocity;
-            seekPosition += (entityVelocity * time);
+            Vector2 seekPosition = entity.K.position;
+            seekPosition += entity.K.velocity * time;
 
             position = seekPosition - ship.K.position;
 
@@ -273,10 +271,8 @@ namespace FunGame
             if (accel > 0)
                 distanceTraveledAccel = .5f * accel * (float)Math.Sqrt(2 * distance / accel);
             float time = distance / (projectile.K.velocity.Length() + distanceTraveledAccel);
-            Vector2 seekPosition = new Vector2();
-            seekPosition = entity.K.position;
-            Vector2 entityVelocity = entity.K.velocity;
-            seekPosition += (entityVelocity * time);
+            Vector2 seekPosition = entity.K.position;
+            seekPosition += entity.K.velocity * time;
 
             position = seekPosition - projectile.K.position;
 

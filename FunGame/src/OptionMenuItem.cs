@@ -78,8 +78,8 @@ namespace FunGame
             {
                 bcol = Color.Black;
                 col = Color.White;
-                col.A = (byte)screen.TransitionAlpha;
-                bcol.A = (byte)screen.TransitionAlpha;
+                col.A = screen.TransitionAlpha;
+                bcol.A = screen.TransitionAlpha;
                 scale = 1;
             }
             Vector2 origin = new Vector2(0, font.LineSpacing / 2);
@@ -132,7 +132,7 @@ namespace FunGame
             const float maxAlpha = 225;
             byte alpha = (byte)(minAlpha + (maxAlpha - minAlpha) * pulsate * 0.25f);
 
-			Color col = isSelected ? new Color((byte)alpha,(byte)alpha,(byte)alpha,screen.TransitionAlpha) : Color.TransparentBlack;
+			Color col = isSelected ? new Color(alpha,alpha,alpha,screen.TransitionAlpha) : Color.TransparentBlack;
 			Color bcol = isSelected ? new Color(0, 24, 255) : Color.TransparentBlack;
 			float scale = isSelected ? 1 : 1;
             

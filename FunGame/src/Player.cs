@@ -995,10 +995,9 @@ namespace FunGame
                         }
                         else
                         {
-                            float remaining = currentInvulnCDTime;
                             // Rounds the remaining milliseconds up to whole seconds, so 1200 ms
                             // shows 2 and 800 ms shows 1.
-                            int seconds = (int)((remaining) / 1000f) + 1;
+                            int seconds = (int)(currentInvulnCDTime / 1000f) + 1;
 
                             scene.MainHud.currentCoolDownTime = 0.2;
                             NotificationSystem.AddNotification("Cooldown: " + seconds + " second left.", Vector2.Zero, Color.Yellow, false, true, scene.Time);

@@ -155,10 +155,9 @@ namespace FunGame
             // Handle audio cues depending on armor
             float maxArmor = ship.MaxArmor;
             float armor = ship.Armor;
-            TimeSpan totalTime = gameTime.TotalGameTime;
             // Plays at most once per change of the whole-second value while armor is under 15% of
             // maximum.
-            if ((int)totalTime.Seconds != lastSecond && armor < .15f * maxArmor)
+            if (gameTime.TotalGameTime.Seconds != lastSecond && armor < .15f * maxArmor)
             {
                 scene.AudioManager.PlaySound("Alarm2", 0.7f);
             }
@@ -640,7 +639,7 @@ namespace FunGame
                 acc -= ship.K.velocity;
 
                 // Steering correction is capped at thrust divided by weight per frame.
-                float forwardAcceleration = (float)(ship.Attributes.Thrust / ship.Attributes.Weight);
+                float forwardAcceleration = ship.Attributes.Thrust / ship.Attributes.Weight;
                 if (acc.Length() > forwardAcceleration)
                 {
                     acc.Normalize();

@@ -31,7 +31,7 @@ namespace FunGame
             // Caps the orb level by ship value. For example, 2500 gives 2, and anything under 2000
             // gives 1. The cap stays within 1 to 4.
             int orbLevelValue = (int)(ship.Attributes.ShipValue / 1000.0f);
-            orbLevelValue = (int)MathHelper.Clamp(orbLevelValue, 1, 4);
+            orbLevelValue = MathHelper.Clamp(orbLevelValue, 1, 4);
 
 
             float randChance = RandomMath.RandomBetween(0.0f, 1.0f);
@@ -53,7 +53,7 @@ namespace FunGame
                 orbLevel = 2;
             }
 
-            orbLevel = (int)MathHelper.Clamp(orbLevel, 1, orbLevelValue);
+            orbLevel = MathHelper.Clamp(orbLevel, 1, orbLevelValue);
 
             if (scene.LocalGameData.CurrentLevel == 2)
             {

@@ -1195,18 +1195,12 @@ namespace FunGame
                 float xScale = scale / Scene.camera.zoom * 0.11f;
                 if (sprite != null && lifeTime > 0)
                 {
-                    float maxLength = BeamLength;
-                    // This branch only stores the same value again.
-                    if (maxLength == 100000.0f)
-                    {
-                        maxLength = 100000;
-                    }
                     // The source rectangle width is the beam length divided by the draw scale, so
                     // after scaling the texture spans exactly BeamLength.
                     spriteBatch.Draw(sprite, K.position - camPos,
                         new Rectangle(0, 0,
-                        (int)(maxLength / (xScale)),
-                        (int)(sprite.Height)), color,
+                        (int)(BeamLength / (xScale)),
+                        sprite.Height), color,
                         K.orientation, new Vector2(0, origin.Y), xScale, SpriteEffects.None, layerDepth);
 
                     // The impact sprite is drawn only when something shortened the beam below its
@@ -1256,7 +1250,7 @@ namespace FunGame
                         spriteBatch.Draw(sprite, K.position - camPos,
                             new Rectangle(0, 0,
                             (int)(BeamLength / (xScale)),
-                            (int)(sprite.Height)), colorFilt,
+                            sprite.Height), colorFilt,
                             K.orientation, new Vector2(0, origin.Y), xScale, SpriteEffects.None, layerDepth);
                     }
                 }

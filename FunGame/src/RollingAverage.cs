@@ -26,8 +26,7 @@ namespace FunGame{
 				currentPosition = 0;
 				valueSum = 0f;
 				foreach( float d in sampleValues ) {
-					float value = (float)d;
-					valueSum += value;
+					valueSum += d;
 				}
 			}	
 		}

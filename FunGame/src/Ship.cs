@@ -658,7 +658,7 @@ namespace FunGame
             // Guns fire in turn, each offset by reload/NumGuns. Example: a 400 ms reload with 4
             // guns lets gun i fire once gunTime passes 100·i. Lasers have no offset, so they all
             // fire together.
-            int reloadLapse = (int)(fixedGuns[0].Attributes.ReloadTime) / Attributes.NumGuns;
+            int reloadLapse = fixedGuns[0].Attributes.ReloadTime / Attributes.NumGuns;
 
             if (fixedGuns[0].Attributes.Name.Contains("Laser"))
                 reloadLapse = 0;
@@ -776,7 +776,7 @@ namespace FunGame
             bool warpingLast = warping;
             // This is a view radius in world units: 680 screen pixels plus the sprite's on-screen
             // width, divided by zoom. Particles only spawn for ships near the camera.
-            float rad = (680 + (float)(sprite.Width * scale * Scene.camera.zoom)) / Scene.camera.zoom;
+            float rad = (680 + sprite.Width * scale * Scene.camera.zoom) / Scene.camera.zoom;
 
             if (warpBubbleExit)
             {
@@ -929,7 +929,7 @@ namespace FunGame
 
             if (Attributes.Name == "Gate" && parentScene.LocalGameData.CurrentLevel != 4)
             {
-                float gateRad = (690 + (float)(sprite.Width * scale * Scene.camera.zoom) * .5f) / Scene.camera.zoom;
+                float gateRad = (690 + sprite.Width * scale * Scene.camera.zoom * .5f) / Scene.camera.zoom;
                 if (Vector2.DistanceSquared(K.position, Scene.camera.K.position) < gateRad * gateRad)
                 {
                     for (int i = 0; i < 20; i++)
@@ -972,7 +972,7 @@ namespace FunGame
                 engines[i].LayerDepth = layerDepth - 0.01f;
                 engines[i].Update(gameTime);
 
-                float rad = (690 + (float)(sprite.Width * scale * Scene.camera.zoom) * .5f) / Scene.camera.zoom;
+                float rad = (690 + sprite.Width * scale * Scene.camera.zoom * .5f) / Scene.camera.zoom;
                 if (Vector2.DistanceSquared(K.position, Scene.camera.K.position) < rad * rad)
                 {
                     if (accelerating)
@@ -2026,7 +2026,7 @@ namespace FunGame
             if (Attributes.Name.Contains("Mk"))
             {
                 Vector2 origin = new Vector2(playerGlowTexture.Width, playerGlowTexture.Height) / 2f;
-                float rad = (690 + (float)(playerGlowTexture.Width * scale * Scene.camera.zoom) * .5f) / Scene.camera.zoom;
+                float rad = (690 + playerGlowTexture.Width * scale * Scene.camera.zoom * .5f) / Scene.camera.zoom;
                 if (Vector2.DistanceSquared(K.position, camPos) < rad * rad)
                     spriteBatch.Draw(playerGlowTexture, K.position - camPos,
                                     null, initialColor, K.orientation, origin, scale, SpriteEffects.None, layerDepth - 0.01f);

@@ -142,7 +142,7 @@ namespace FunGame
                 // The full value of the equipped turret counts toward the price. For example, with
                 // 300 cash, a turret worth 200 and an item costing 450, the total is 500, which is
                 // at least 450, so the purchase is allowed.
-                if (((float)screen.ScreenManager.LocalPlayerData.TurretAttributes.Value / 1.0f + (float)screen.ScreenManager.LocalPlayerData.CurrentCash)
+                if ((screen.ScreenManager.LocalPlayerData.TurretAttributes.Value / 1.0f + screen.ScreenManager.LocalPlayerData.CurrentCash)
                     >= menuEntries[selectedMenuEntry].Cost)
                 {
                     Purchase(playerIndex);
