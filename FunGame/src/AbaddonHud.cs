@@ -68,7 +68,7 @@ namespace FunGame
         /// The last key's time must equal transitionTime (2). The Off state evaluates at
         /// transitionTime, so this key is what places a hidden panel off screen.
         /// </summary>
-        CurveKey key2 = new CurveKey(2, -4000);
+        CurveKey key2 = new CurveKey(transitionTime, -4000);
 
         //Animation information ends here
         const float maxNotifications = 4;
@@ -154,7 +154,7 @@ namespace FunGame
         /// Countdown timers in seconds. A value at or below zero means that message is not showing.
         /// DrawTimeDisplay decrements them, and they may go slightly below zero.
         /// </summary>
-        double CurrentBestScoreTime = 7;
+        double CurrentBestScoreTime = BestScoreTime;
         Vector2 notificationsPosition = new Vector2();
         Vector2 notificationsDelta = new Vector2();
         Vector2 notificationsOrigin = new Vector2();
@@ -185,7 +185,7 @@ namespace FunGame
         /// </summary>
         float notificationLineBuffer = -6;
 
-        double CurrentUntilScoreTime = 7;
+        double CurrentUntilScoreTime = UntilScoreTime;
         const double BestScoreTime = 7;
         const double UntilScoreTime = 7;
         const double NewRecordTime = 7;
@@ -272,7 +272,7 @@ namespace FunGame
         public const double coolDownTime = 0.2;
         bool displayStoryModeTime = false;
         bool previousRepaired = true;
-        double currentRepairTime = 5;
+        double currentRepairTime = repairDisplayTime;
         const double repairDisplayTime = 5;
         bool previousNeedsRepaired = false;
         double currentNeedsRepairTime = repairDisplayTime;
@@ -532,7 +532,7 @@ namespace FunGame
                 // The bar fills from the bottom. The source rectangle is cut from the bottom of
                 // the texture and shifted down by the empty part. For example, 2500 of 5000 on a
                 // 200 px texture gives the lower 100 px.
-                float height = (scene.Player.currentInvulnTime / 5000) * invulnBar.Height;
+                float height = (scene.Player.currentInvulnTime / Player.invulnTime) * invulnBar.Height;
                 spriteBatch.Draw(invulnBar, pos + new Vector2(0, invulnBar.Height - height), new Rectangle(0, invulnBar.Height - (int)height, invulnBar.Width, (int)height), c, 0, origin, 1, SpriteEffects.None, 1);
             }
 
@@ -541,7 +541,7 @@ namespace FunGame
                  // Fades from white at the start of each coolDownTime window (0.2 s) to red as
                  // currentCoolDownTime runs down to 0.
                  c = Color.Lerp(Color.White, Color.Red, 1 - (float)currentCoolDownTime / (float)coolDownTime);
-                float height = (scene.Player.currentInvulnCDTime / 5000) * invulnBar.Height;
+                float height = (scene.Player.currentInvulnCDTime / Player.invulnCDTime) * invulnBar.Height;
                 spriteBatch.Draw(invulnBar, pos + new Vector2(0, invulnBar.Height - height), new Rectangle(0, invulnBar.Height - (int)height, invulnBar.Width, (int)height), c, 0, origin, 1, SpriteEffects.None, 1);
             }
             

@@ -103,7 +103,7 @@ namespace FunGame
             }
             // The shockwave starts invisible and grows by scaleIncrement toward maxScale.
             scale = 0f;
-            layerDepth = 0.999f;
+            layerDepth = Constants.AnimSpriteDepth;
             damage = _damage;
             this.hasEmpEffect = hasEmpEffect;
             this.netType = netType;
@@ -142,7 +142,7 @@ namespace FunGame
             K.position = pos;
             // Random rotation of roughly 0 to pi, so repeated explosions don't look identical.
             K.orientation = RandomMath.RandomBetween(0f, 3.14f);
-            layerDepth = 0.999f;
+            layerDepth = Constants.AnimSpriteDepth;
             color = _color;
             alpha = 255;
             sourceRect = new Rectangle(0, 0, spriteWidth, spriteHeight);
@@ -183,7 +183,7 @@ namespace FunGame
             alpha = 255;
             scale = _scale;
             maxScale = _scale;
-            layerDepth = 0.999f;
+            layerDepth = Constants.AnimSpriteDepth;
             glowAmount = 1f;
             sourceRect = new Rectangle(0, 0, sprite.Width, sprite.Height);
         }

@@ -533,8 +533,7 @@ namespace FunGame
         }
         public void StopBeamSound(int index)
         {
-            // 8 matches MaxBeamSounds.
-            if (index < 0 || index >= 8)
+            if (index < 0 || index >= MaxBeamSounds)
             {
                 throw new ArgumentException("Bad sound effect index");
             }

@@ -274,7 +274,7 @@ namespace FunGame
             if (timeSincePurchase < PurchaseEffectTime)
             {
                 // Fades the status text from red to white over the 1000 ms effect.
-                tempLabel.Color = Color.Lerp(Color.Red, Color.White, ((float)timeSincePurchase / 1000f));
+                tempLabel.Color = Color.Lerp(Color.Red, Color.White, ((float)timeSincePurchase / PurchaseEffectTime));
             }
             else if (currentFailReason == FailReason.NoHardPoints)
             {

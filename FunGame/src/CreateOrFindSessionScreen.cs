@@ -90,9 +90,9 @@ namespace FunGame
                 NetworkSessionProperties networkSessionProperties = new NetworkSessionProperties();
                 // Session properties are read by find and match code by index, so these slots and
                 // their order must stay in step with it.
-                networkSessionProperties[0] = 0;
-                networkSessionProperties[1] = this.ScreenManager.LocalGameData.CurrentLevel;
-                networkSessionProperties[2] = 1;
+                networkSessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.InitialLobby;
+                networkSessionProperties[(int)SessionProperty.CurrentLevel] = this.ScreenManager.LocalGameData.CurrentLevel;
+                networkSessionProperties[(int)SessionProperty.GameMode] = (int)GameMode.Survival;
 
                 // The game mode is set to Survival before the create has succeeded, so it stays
                 // changed even if the create fails.

@@ -41,9 +41,9 @@ namespace FunGame {
         /// fixed as the divisor for the fade.
         /// </summary>
         private const float initialRotationSpeed = 0.01f;
-        private float currentRotationSpeed = 0.01f;
+        private float currentRotationSpeed = initialRotationSpeed;
         private const double constDestroyTime = 3;
-        private double destroyTime = 3;
+        private double destroyTime = constDestroyTime;
         private Conditions Conditions = new Conditions();
         public EnemyStation() { }
 
@@ -307,7 +307,7 @@ namespace FunGame {
                 // Message 25 layout, which ReadPacket mirrors after the id byte: centre id,
                 // orientation, destroyed flag, armor, shields, energy. Then four slots, each a
                 // bool and, when true, id, armor, shields and energy.
-                packetWriter.Write((byte)25);
+                packetWriter.Write((byte)PacketType.StationPacket);
                 packetWriter.Write(centerShip.NetworkID);
                 packetWriter.Write(currentOrientation);
                 packetWriter.Write(CenterDestroyed);
@@ -338,7 +338,7 @@ namespace FunGame {
                 return;
             }
 
-            packetWriter.Write((byte)25);
+            packetWriter.Write((byte)PacketType.StationPacket);
             packetWriter.Write(centerShip.NetworkID);
             packetWriter.Write(currentOrientation);
             packetWriter.Write(CenterDestroyed);

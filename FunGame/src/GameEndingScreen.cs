@@ -92,10 +92,10 @@ namespace FunGame
         /// <summary>
         /// Keys are (position in seconds, vertical offset in pixels).
         /// </summary>
-        CurveKey key0 = new CurveKey(2, 0);
+        CurveKey key0 = new CurveKey(transitionTime, 0);
         CurveKey key1 = new CurveKey(2f / 3f, 50);
         CurveKey key2 = new CurveKey(0, -4000);
-        CurveKey key3 = new CurveKey(2, 50);
+        CurveKey key3 = new CurveKey(transitionTime, 50);
 
         Vector2 displayPosition = ScreenManager.centerOfScreen - new Vector2(0, 200);
 
@@ -628,15 +628,15 @@ namespace FunGame
 
             base.LoadContent();
 
-            // The host records the outcome in session property 3 (0 success, 1 failure), marks
-            // property 0 as ended, and ends the game for everyone.
+            // The host records the outcome (Win on success, Lose on failure), marks the network
+            // state as ended, and ends the game for everyone.
             if (networkSession != null && networkSession.IsHost)
             {
                 if (isSuccess)
-                    networkSession.SessionProperties[3] = 0;
+                    networkSession.SessionProperties[(int)SessionProperty.GameWinState] = (int)GameWinState.Win;
                 else
-                    networkSession.SessionProperties[3] = 1;
-                networkSession.SessionProperties[0] = (int)CurrentNetworkState.EndGame;
+                    networkSession.SessionProperties[(int)SessionProperty.GameWinState] = (int)GameWinState.Lose;
+                networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.EndGame;
                 networkSession.EndGame();
 
             }
@@ -677,7 +677,7 @@ namespace FunGame
                 // EndGame in LoadContent had no effect yet.
                 if (networkSession.IsHost && networkSession.SessionState == NetworkSessionState.Playing)
                 {
-                    networkSession.SessionProperties[0] = (int)CurrentNetworkState.EndGame;
+                    networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.EndGame;
                     networkSession.EndGame();
                 }
 

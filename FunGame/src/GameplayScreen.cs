@@ -85,7 +85,7 @@ namespace FunGame
             ScreenManager.TriggerSystem.ResetTriggers();
             if (networkSession != null)
             {
-                ScreenManager.LocalGameData.CurrentLevel = networkSession.SessionProperties[1].Value;
+                ScreenManager.LocalGameData.CurrentLevel = networkSession.SessionProperties[(int)SessionProperty.CurrentLevel].Value;
             }
 
             Color starColor = Color.White;
@@ -178,7 +178,7 @@ namespace FunGame
 
                     if (networkSession.IsHost && firstFrame)
                     {
-                        networkSession.SessionProperties[0] = 1;
+                        networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.Gameplay;
 
                         ScreenManager.LocalGameData.CurrentLevelAngle = RandomMath.RandomBetween(0, MathHelper.TwoPi);
 
@@ -252,9 +252,9 @@ namespace FunGame
                 {
                     if (networkSession.SessionState == NetworkSessionState.Playing)
                     {
-                        if ((int)ScreenManager.LocalGameData.GameMode != networkSession.SessionProperties[2].Value)
+                        if ((int)ScreenManager.LocalGameData.GameMode != networkSession.SessionProperties[(int)SessionProperty.GameMode].Value)
                         {
-                            ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[2].Value;
+                            ScreenManager.LocalGameData.GameMode = (GameMode)networkSession.SessionProperties[(int)SessionProperty.GameMode].Value;
                             ScreenManager.ResetData();
                             GameplayScreen screen = new GameplayScreen(networkSession, true);
                             LoadingScreen.Load(ScreenManager, true, null, false, screen);

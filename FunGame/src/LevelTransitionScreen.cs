@@ -156,8 +156,8 @@ namespace FunGame
             {
                 // Session property 1 holds the current level and property 0 holds the game state.
                 // Other screens can read them to see that the host is shopping between levels.
-                networkSession.SessionProperties[1] = ScreenManager.LocalGameData.CurrentLevel;
-                networkSession.SessionProperties[0] = (int)CurrentNetworkState.LevelTransition;
+                networkSession.SessionProperties[(int)SessionProperty.CurrentLevel] = ScreenManager.LocalGameData.CurrentLevel;
+                networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.LevelTransition;
             }
         }
 
@@ -177,7 +177,7 @@ namespace FunGame
                 {
                     if (networkSession.IsHost)
                     {
-                        networkSession.SessionProperties[1] = 0;
+                        networkSession.SessionProperties[(int)SessionProperty.CurrentLevel] = 0;
                     }
                     ScreenManager.GameSaveRequested = true;
                     ScreenManager.ResetData();

@@ -140,10 +140,10 @@ namespace FunGame
                 // for null.
                 networkSession = (NetworkSession)services.GetService(
                                                         typeof(NetworkSession));
-                //set the max players to 4, even if its a local session
+                // the host marks the session as loading
                 if (networkSession != null)
                     if (networkSession.IsHost == true)
-                        networkSession.SessionProperties[0] = 4;
+                        networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.Loading;
 
                 messageDisplay = (IMessageDisplay)services.GetService(
                                                         typeof(IMessageDisplay));

@@ -98,7 +98,7 @@ namespace FunGame
             {
                 // Only the host writes session properties; clients read the value the host sets
                 // here.
-                networkSession.SessionProperties[0] = 0;
+                networkSession.SessionProperties[(int)SessionProperty.CurrentNetworkState] = (int)CurrentNetworkState.InitialLobby;
             }
 
             isReadyTexture = content.Load<Texture2D>("chat_ready");

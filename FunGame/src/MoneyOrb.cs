@@ -201,7 +201,7 @@ namespace FunGame
 			// Fades in over the first second, so at 500 ms alpha is 127. After that money pulses
 			// with its glow and other kinds stay opaque.
 			if (lifeTime < phaseTime)
-				color.A = (byte)(((float)lifeTime / 1000f) * 255);
+				color.A = (byte)(((float)lifeTime / phaseTime) * 255);
             else
                 if (orbType == OrbType.Money)
                     color.A = (byte)((glowAmount + .5) * 255);
@@ -210,7 +210,7 @@ namespace FunGame
 			int timeLeft = lifeExpectancy - lifeTime;
 			// The fade-out adds 1, so alpha is at least 1 on the final frame.
 			if (timeLeft < phaseTime)
-				color.A = (byte)((((float)timeLeft / 1000f) * 255)+1);
+				color.A = (byte)((((float)timeLeft / phaseTime) * 255)+1);
 
             // Energy wall alpha overrides the fades above. It follows remaining energy (1 to 221)
             // plus a flicker of up to 35.

@@ -332,7 +332,7 @@ namespace FunGame
             {
                 // Each step moves the value by 0.01 and clamps it to 0..1, so a full sweep from 1
                 // to 0 takes 100 steps.
-                items[currentSelection].SliderValue -= 0.01f;
+                items[currentSelection].SliderValue -= sliderIncreaseValue;
                 items[currentSelection].SliderValue = MathHelper.Clamp(items[currentSelection].SliderValue, 0, 1);
             }
             base.MenuLeft(playSound);
@@ -342,7 +342,7 @@ namespace FunGame
         {
             if (items[currentSelection].oType == OptionType.Slider)
             {
-                items[currentSelection].SliderValue += 0.01f;
+                items[currentSelection].SliderValue += sliderIncreaseValue;
                 items[currentSelection].SliderValue = MathHelper.Clamp(items[currentSelection].SliderValue, 0, 1);
             }
             base.MenuLeft(playSound);

@@ -999,7 +999,7 @@ namespace FunGame
                             // shows 2 and 800 ms shows 1.
                             int seconds = (int)(currentInvulnCDTime / 1000f) + 1;
 
-                            scene.MainHud.currentCoolDownTime = 0.2;
+                            scene.MainHud.currentCoolDownTime = AbaddonHud.coolDownTime;
                             NotificationSystem.AddNotification("Cooldown: " + seconds + " second left.", Vector2.Zero, Color.Yellow, false, true, scene.Time);
                             scene.AudioManager.PlaySound("MenuError");
                         }                        

@@ -83,7 +83,7 @@ namespace FunGame
         public static bool CollisionCheck;
 
 
-        public float BeamLength = 100000.0f;
+        public float BeamLength = Constants.BeamLength;
 
         public static int ProjectileDrawCount;
         public static int ProjectileDrawCountGlow;
@@ -155,7 +155,7 @@ namespace FunGame
             //set the default values
             lifeTime = 0;
             color = Color.White;
-            BeamLength = 100000.0f;
+            BeamLength = Constants.BeamLength;
 
             //ensure that the new particles don't start spewing out of a previous trailing position
             particleEmitter.Reset(new Vector3(9999999, 9999999, 0));
@@ -969,7 +969,7 @@ namespace FunGame
             // Every call resets BeamLength to the 100000 sentinel before measuring, so a second
             // CheckBeamCollision in the same frame (remote ship lists) casts its ray at full
             // length again; minDistance, not BeamLength, carries the nearest hit across calls.
-            BeamLength = 100000.0f;
+            BeamLength = Constants.BeamLength;
             Ship owner = scene.GetShip(parentID);
             Vector2 tempCollisionPoint = Vector2.Zero;
             Vector2 tempVector;
@@ -1205,7 +1205,7 @@ namespace FunGame
 
                     // The impact sprite is drawn only when something shortened the beam below its
                     // sentinel.
-                    if (BeamLength < 100000.0f)
+                    if (BeamLength < Constants.BeamLength)
                     {
                         Texture2D beamHitTexture = Attributes.FileName.Contains("Enemy") ?
                             AbaddonContent.beamDamageEnemy : AbaddonContent.beamDamage;
