@@ -56,7 +56,6 @@ namespace FunGame
 				X = content.Load<Texture2D>("Images/ButtonImages/xboxControllerButtonX");
 				Y = content.Load<Texture2D>("Images/ButtonImages/xboxControllerButtonY");
 				LeftShoulder = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftShoulder");
-				// RightShoulder is assigned the same asset path as LeftShoulder.
 				RightShoulder = content.Load<Texture2D>("Images/ButtonImages/xboxControllerRightShoulder");
 				LeftTrigger = content.Load<Texture2D>("Images/ButtonImages/xboxControllerLeftTrigger");
 				RightTrigger = content.Load<Texture2D>("Images/ButtonImages/xboxControllerRightTrigger");

@@ -29,7 +29,7 @@ namespace FunGame
         }
         public static SharedContent.ShipType GetShipType(string str)
         {
-            // An unknown name falls back to Avatar instead of throwing.
+            // An unknown name gives ShipType.None instead of throwing.
             return (ReverseShipMappings.ContainsKey(str) ? (SharedContent.ShipType)ReverseShipMappings[str] : SharedContent.ShipType.None);
         }
         #endregion

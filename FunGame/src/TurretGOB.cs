@@ -26,7 +26,7 @@ namespace FunGame
 
             List<Ship> theShips;
 
-            // This relies on the enum order, treating HealFriendly and every value after it as
+            // This relies on the enum order, treating Healing and every value after it as
             // healing damage types.
             if (enemyTurret.Attributes.DamageType >= SharedContent.DamageType.Healing)
             {
